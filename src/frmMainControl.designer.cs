@@ -1,0 +1,779 @@
+namespace NorreRen
+{
+	using System;
+	using System.IO;
+	using System.Windows.Forms;
+
+	public partial class frmMainControl : System.Windows.Forms.Form
+	{
+		private void OStToPST()
+		{
+			try
+			{
+				
+					int i= 0;
+					
+					while(i<srcMboxFiles.Count)
+					{
+						if(IsCancelled)
+							break;
+							
+						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+						if(iIndex != -1)
+						{
+							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+							strFolderName =strFileName;
+						}
+
+						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+						
+						ReadFolderStructure(2, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						
+						pst.Dispose();
+						
+						i++;					   
+					}
+
+					string strMessage;
+					
+					if(IsCancelled)
+						strMessage= "emails exported successfully!";
+					else
+					strMessage="All Emails Exported to PST Successfully!";
+					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+
+					string outputupperdir=Txtdestpath.Text;
+					ResetCursor();
+
+					System.Windows.Forms.DialogResult dlgResult;
+					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+					if(blDemo)
+					{
+						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					}
+					if(Directory.Exists(outputupperdir))
+						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+					try
+					{
+						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+					}
+					catch
+					{
+
+					}
+				
+			}
+			catch(Exception e)
+			{
+				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+			}
+		}
+		private void OStTOMBOX()
+		{
+			try
+			{
+					
+					for(int i=0; i<srcMboxFiles.Count;i++)
+					{
+						if(IsCancelled)
+							break;
+			
+						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+						if(iIndex != -1)
+						{
+							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+							strFolderName =strFileName;
+						}
+
+						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+
+						ReadFolderStructure(10, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						
+						pst.Dispose();				   
+					}
+
+					string strMessage;
+					if(IsCancelled)
+					strMessage= "emails exported successfully!";
+				else
+					strMessage="All Emails Exported to PST Successfully!";
+
+					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+                    string outputupperdir = Txtdestpath.Text;
+					ResetCursor();
+
+					System.Windows.Forms.DialogResult dlgResult;
+					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+					if(blDemo)
+					{
+						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					}
+					if(Directory.Exists(outputupperdir))
+						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+					try
+					{
+						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+					}
+					catch
+					{
+
+					}
+				
+			}
+			catch(Exception e)
+			{
+				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+			}
+		}
+		private void OStToEPUB()
+		{
+			try
+			{
+					
+					
+					for(int i=0; i<srcMboxFiles.Count; i++)
+					{
+						if(IsCancelled)
+							break;
+			
+						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+						if(iIndex != -1)
+						{
+							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+							strFolderName =strFileName;
+						}
+
+						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+						
+						ReadFolderStructure(5, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						
+						pst.Dispose();					   
+					}
+
+					string strMessage;
+					if(IsCancelled)
+						strMessage= "emails exported successfully!";
+					else
+					strMessage="All Emails Exported to PST Successfully!";
+
+					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+                    string outputupperdir = Txtdestpath.Text;
+					ResetCursor();
+
+					System.Windows.Forms.DialogResult dlgResult;
+					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+					if(blDemo)
+					{
+						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					}
+					if(Directory.Exists(outputupperdir))
+						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+					try
+					{
+						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+					}
+					catch
+					{
+
+					}
+				
+			}
+			catch(Exception e)
+			{
+				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+			}
+		}
+		private void OSTToMHT()
+		{
+			try
+			{
+				
+					for(int i=0; i<srcMboxFiles.Count; i++)
+					{
+						if(IsCancelled)
+							break;
+			
+						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+						if(iIndex != -1)
+						{
+							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+							strFolderName =strFileName;
+						}
+
+						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+						
+						ReadFolderStructure(6, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						
+						pst.Dispose();					   
+					}
+
+					string strMessage;
+					if(IsCancelled)
+						strMessage= "emails exported successfully!";
+					else
+					strMessage="All Emails Exported to PST Successfully!";
+
+					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+                    string outputupperdir = Txtdestpath.Text;
+					ResetCursor();
+
+					System.Windows.Forms.DialogResult dlgResult;
+					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+					if(blDemo)
+					{
+						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					}
+					if(Directory.Exists(outputupperdir))
+						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+					try
+					{
+						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+					}
+					catch
+					{
+
+					}
+				
+			}
+			catch(Exception e)
+			{
+				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+			}
+		}
+		private void OStToPDF()
+		{
+			try
+			{
+				try
+				{
+					ob = new SautinSoft.UseOffice();
+					ob.Serial = "YOUR-USEOFFICE-SERIAL";
+				}
+				catch
+				{
+
+				}
+				
+				try
+				{
+					int res = ob.InitWord();
+					if(res==4)
+					{
+						string strInfo1 = "You need MS Word installed on your system to convert spreadsheets.";
+						System.Windows.Forms.DialogResult dlgResult = TopMostMessageBox.Show(strInfo1, strMessageBoxCaption);
+                        return;
+					}
+				}
+				catch
+				{
+					
+				}
+
+
+					for(int i=0; i<srcMboxFiles.Count;i++)
+					{
+						if(IsCancelled)
+							break;
+			
+						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+						if(iIndex != -1)
+						{
+							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+							strFolderName =strFileName;
+						}
+
+						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+						
+						ReadFolderStructure(7, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						
+						pst.Dispose();							   
+					}
+					try
+					{
+						ob.CloseWord();
+					}
+					catch{}
+
+					string strMessage;
+					if(IsCancelled)
+						strMessage= "emails exported successfully!";
+					else
+					strMessage="All Emails Exported to PST Successfully!";
+
+					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+                    string outputupperdir = Txtdestpath.Text;
+					ResetCursor();
+
+					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+					if(blDemo)
+					{
+						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					}
+					if(Directory.Exists(outputupperdir))
+						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+					try
+					{
+						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+					}
+					catch
+					{
+
+					}
+				
+			}
+			catch(Exception e)
+			{
+				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+			}
+		}
+		private void OSTTODoc()
+		{
+			try
+			{
+				try
+				{
+					ob = new SautinSoft.UseOffice();
+					ob.Serial = "YOUR-USEOFFICE-SERIAL";
+				}
+				catch
+				{
+
+				}
+				
+				try
+				{
+					int res = ob.InitWord();
+					if(res==4)
+					{
+						string strInfo1 = "You need MS Word installed on your system to convert spreadsheets.";
+						System.Windows.Forms.DialogResult dlgResult = TopMostMessageBox.Show(strInfo1, strMessageBoxCaption);
+                        return;
+					}
+				}
+				catch
+				{
+					
+				}
+
+
+					for(int i=0; i<srcMboxFiles.Count;i++)
+					{
+						if(IsCancelled)
+							break;
+			
+						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+						if(iIndex != -1)
+						{
+							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+							strFolderName =strFileName;
+						}
+
+						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+						
+						ReadFolderStructure(8, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						
+						pst.Dispose();							   
+					}
+					try
+					{
+						ob.CloseWord();
+					}
+					catch{}
+
+					string strMessage;
+					if(IsCancelled)
+						strMessage= "emails exported successfully!";
+					else
+					strMessage="All Emails Exported to PST Successfully!";
+
+					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+                    string outputupperdir = Txtdestpath.Text;
+					ResetCursor();
+
+					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+					if(blDemo)
+					{
+						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					}
+					if(Directory.Exists(outputupperdir))
+						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+					try
+					{
+						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+					}
+					catch
+					{
+
+					}
+				
+			}
+			catch(Exception e)
+			{
+				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+			}
+		}
+
+	private void OstToTifF()
+	{
+		try
+		{
+			for(int i=0; i<srcMboxFiles.Count;i++)
+			{
+				if(IsCancelled)
+					break;
+			
+				string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+				if(iIndex != -1)
+				{
+					strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+					strFolderName =strFileName;
+				}
+
+				string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+				DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+				Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+				pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+						
+				ReadFolderStructure(1, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						
+				pst.Dispose();							   
+			}
+
+			string strMessage;
+			if(IsCancelled)
+				strMessage= "emails exported successfully!";
+			else
+				strMessage="All Emails Exported to PST Successfully!";
+
+			strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+            string outputupperdir = Txtdestpath.Text;
+			ResetCursor();
+
+			TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+			if(blDemo)
+			{
+				strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+				System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+			}
+			if(Directory.Exists(outputupperdir))
+				System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+			try
+			{
+				System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+			}
+			catch
+			{
+
+			}
+				
+		}
+		catch(Exception e)
+		{
+			System.Windows.Forms.MessageBox.Show(e.Message);
+		}
+
+	}
+
+		private void OStToCSV()
+		{
+			try
+			{
+					
+					
+					for(int i=0; i<srcMboxFiles.Count;i++)
+					{
+						if(IsCancelled)
+							break;
+			
+						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+						if(iIndex != -1)
+						{
+							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+							strFolderName =strFileName;
+						}
+
+						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+							
+						ReadFolderStructure(3, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+							
+						pst.Dispose();							   
+					}
+
+					string strMessage;
+					if(IsCancelled)
+						strMessage= "emails exported successfully!";
+					else
+					strMessage="All Emails Exported to PST Successfully!";
+
+					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+                    string outputupperdir = Txtdestpath.Text;
+					ResetCursor();
+
+					System.Windows.Forms.DialogResult dlgResult;
+					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+					if(blDemo)
+					{
+						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					}
+					if(Directory.Exists(outputupperdir))
+						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+					try
+					{
+						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+					}
+					catch
+					{
+
+					}
+				
+			}
+			catch(Exception e)
+			{
+				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+			}
+		}
+		private void OSTTotgz()
+		{
+			try
+			{
+				
+						for(int i=0; i<srcMboxFiles.Count;i++)
+						{
+						if(IsCancelled)
+							break;
+			
+						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+						if(iIndex != -1)
+						{
+							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+							strFolderName =strFileName;
+						}
+
+						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+						
+						ReadFolderStructure(9, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						
+						pst.Dispose();
+
+						try
+						{
+						SetPageNumber(-1);
+
+						bool  r;
+
+						//  Create the Tar object that will create an archive:
+						Chilkat.Tar archiver = new Chilkat.Tar();
+
+						//  Unlock the component, this must be done before calling any other methods.
+						r = archiver.UnlockComponent("YOUR-CHILKAT-UNLOCK-CODE");
+						if (!r) 
+						{
+							throw new System.InvalidOperationException("Unlock failed!");
+						}
+
+						archiver.WriteFormat = "new";
+
+						//  Change the working directory for adding files/paths to the archive.
+						r = archiver.AddDirRoot( outputdir);
+						if (!r) 
+						{
+							throw new System.InvalidOperationException("Failed to set dir root!");
+						}
+
+						int iIndex1=strFileName.LastIndexOf('.');
+						if(iIndex1 != -1)
+							strFileName =strFileName.Remove(iIndex1,strFileName.Length-iIndex1);
+						page_no =0;
+						string  strTarGzPath = Txtdestpath.Text + @"\" + strFileName+".org.tar.gz";
+
+						//  To gzip the tar archive, simply provide a .tar.gz filename.
+						r = archiver.WriteTarGz( strTarGzPath);
+						if (!r) 
+						{
+							throw new System.InvalidOperationException("Failed to write myTarGz.tar.gz");
+						}
+						
+						SetPageNumber(-2);
+						Directory.Delete(outputdir,true);
+						}
+						catch{}
+					}
+
+					string strMessage;
+					if(IsCancelled)
+						strMessage= "emails exported successfully!";
+					else
+					strMessage="All Emails Exported to PST Successfully!";
+
+					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+                    string outputupperdir = Txtdestpath.Text;
+					ResetCursor();
+
+					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+					if(blDemo)
+					{
+						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					}
+					if(Directory.Exists(outputupperdir))
+						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+					try
+					{
+						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+					}
+					catch
+					{
+
+					}
+				
+			}
+			catch(Exception e)
+			{
+				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+			}
+		}
+
+		private void OStTOMSG()
+		{
+			try
+			{
+				
+					for(int i=0; i<srcMboxFiles.Count;i++)
+					{
+						if(IsCancelled)
+							break;
+			
+						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
+						if(iIndex != -1)
+						{
+							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
+							strFolderName =strFileName;
+						}
+
+						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+
+						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+
+						
+						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
+						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+						
+						ReadFolderStructure(4, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						
+						pst.Dispose();				   
+					}
+
+					string strMessage;
+					if(IsCancelled)
+						strMessage= "emails exported successfully!";
+					else
+					strMessage="All Emails Exported to PST Successfully!";
+
+					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+                    string outputupperdir = Txtdestpath.Text;
+					ResetCursor();
+
+					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+
+					if(blDemo)
+					{
+						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
+						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					}
+					if(Directory.Exists(outputupperdir))
+						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
+
+					try
+					{
+						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+					}
+					catch
+					{
+
+					}
+				
+			}
+			catch(Exception e)
+			{
+				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+			}
+
+		}
+	}
+}
