@@ -19,7 +19,7 @@ namespace NorreRen
             try
             {
 
-                System.IO.FileInfo fileInfo = new System.IO.FileInfo(c192ecbaa5ae90d8b24423c83abe605bf);
+                System.IO.FileInfo fileInfo = new System.IO.FileInfo(GlobalPSTfileName);
                 long pstSizeCheck = fileInfo.Length;
                 // Limits are binary gigabytes: 2147483648 = 2 × 1024³. Any selector value other
                 // than 0, 1 or 2 keeps this 2 GB default.
@@ -50,9 +50,9 @@ namespace NorreRen
 
                     // The open storage is disposed before its replacement is created. The field is
                     // reassigned only after the new file exists.
-                    c20d3a93a73689885fab8884f16ef8d43.Dispose();
+                    GlobalPST.Dispose();
 
-                    string newFilePath = c145e30f97ab07be0214f0915bcb54da0;
+                    string newFilePath = GlobalPSTfileName1;
                     // Drops the last four characters, assuming a four-character extension, so
                     // "archive.pst" becomes "archive" before the counter is appended. The base
                     // comes from a different field than the path of the file just closed, so
@@ -60,30 +60,30 @@ namespace NorreRen
                     newFilePath = newFilePath.Remove(newFilePath.Length - 4, 4);
                     newFilePath = newFilePath + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7121) + c74ebe8870499f678205f17d2845c45bd.ToString() + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7626);
                     // The size check reads this field, so later calls measure the new file.
-                    c192ecbaa5ae90d8b24423c83abe605bf = newFilePath;
+                    GlobalPSTfileName = newFilePath;
 
-                    c20d3a93a73689885fab8884f16ef8d43 = PersonalStorage.Create(newFilePath, FileFormatVersion.Unicode);
+                    GlobalPST = PersonalStorage.Create(newFilePath, FileFormatVersion.Unicode);
 
                     // The store display name carries the same counter as the file name.
-                    string displayName = c480bc586253cc280542517ea4b896894 + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7121) + c74ebe8870499f678205f17d2845c45bd.ToString();
-                    c20d3a93a73689885fab8884f16ef8d43.Store.ChangeDisplayName(displayName);
+                    string displayName = GlobalMBoxSelectedFolderName + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7121) + c74ebe8870499f678205f17d2845c45bd.ToString();
+                    GlobalPST.Store.ChangeDisplayName(displayName);
 
                     string newFolderName = string.Empty;
                     // The top folder name is the last backslash-separated segment minus its last
                     // four characters. With no backslash it stays empty.
-                    int lastIndexF = cd9d5a8dccd9d4f4af67e9bcc00367b4f.LastIndexOf('\\');
+                    int lastIndexF = GlobalSrcPSTfileName.LastIndexOf('\\');
                     if (lastIndexF != -1)
                     {
-                        newFolderName = cd9d5a8dccd9d4f4af67e9bcc00367b4f.Substring(lastIndexF + 1);
+                        newFolderName = GlobalSrcPSTfileName.Substring(lastIndexF + 1);
                         newFolderName = newFolderName.Substring(0, newFolderName.Length - 4);
                     }
 
                     try
                     {
-                        FolderInfo newFolder = c20d3a93a73689885fab8884f16ef8d43.RootFolder.AddSubFolder(newFolderName);
+                        FolderInfo newFolder = GlobalPST.RootFolder.AddSubFolder(newFolderName);
 
                         folderInfo_Write = newFolder;
-                        cd7916a69ab4ed6be89ffe769e67056f1 = folderInfo_Write;
+                        folderInfo_Write_Original = folderInfo_Write;
                     }
                     catch { }
 

@@ -15,7 +15,7 @@ using Aspose.Email.Clients.Exchange;
 using Aspose.Email;
 using System.Linq;
 
-using SautinSoft.UseOffice;
+using static SautinSoft.UseOffice;
 
 using NReco.PdfGenerator;
 
@@ -51,7 +51,7 @@ namespace NorreRen
                     strcurrentparh = strcurrentparh.Remove(0, strcurrentparh.Length - 40);
                     strcurrentparh = "..." + strcurrentparh;
                 }
-                iCurFolderIndex = strcurrentparh;
+                strMainProgress = strcurrentparh;
                 string strTreePath1 = strTreePath + @"\" + strFolderName + @"(" + folderInfo.ContentCount + @")";
                 strTreePath = strTreePath1;
                 bool blIsComeInSelectedTree = false;
@@ -179,14 +179,14 @@ namespace NorreRen
                                 if (folderInfo.ContainerClass == compoGlobalVar.c_AppointmentClass)
                                 {
                                     string struFolder = strCurrentFolder2.Replace(@"\", @"\");
-                                    string strNewPath = strOffice365RootPath + @"\" + struFolder;
-                                    subfolder_Exchange = Client.CreateFolder(mailboxInfo_office365.RootUri, strNewPath, null, compoGlobalVar.c_AppointmentClass);
+                                    string strNewPath = GlobalMBoxSelectedFileName1 + @"\" + struFolder;
+                                    subfolder_Exchange = Client.CreateFolder(GlobalSelecteMailBox.RootUri, strNewPath, null, compoGlobalVar.c_AppointmentClass);
                                 }
                                 else
                                 {
                                     string struFolder = strCurrentFolder2.Replace(@"\", @"\");
-                                    string strNewPath = strOffice365RootPath + @"\" + struFolder;
-                                    subfolder_Exchange = Client.CreateFolder(mailboxInfo_office365.RootUri, strNewPath);
+                                    string strNewPath = GlobalMBoxSelectedFileName1 + @"\" + struFolder;
+                                    subfolder_Exchange = Client.CreateFolder(GlobalSelecteMailBox.RootUri, strNewPath);
                                 }
                             }
                         }
@@ -254,7 +254,7 @@ namespace NorreRen
                 {
                     try
                     {
-                        SendMessageToCallbackMethod(0);
+                        LogConsole(0);
                         if (folderInfo.ContainerClass.IndexOf(compoGlobalVar.c_ContactClass, 0) != 0)
                             blCreateFolder = false;
                     }
@@ -326,7 +326,7 @@ namespace NorreRen
                         int nMsgCount = folderInfo.ContentCount;
                         int nIt = 0;
                         int nExtract = 0;
-                        while (blNeedToDoStop == false && nIt < nMsgCount && (blDemo == false || nExtract < 25))
+                        while (GlobalChkStop == false && nIt < nMsgCount && (blDemo == false || nExtract < 25))
                         {
                             if (chk_maxfilesize.Checked == true)
                             {
@@ -338,7 +338,7 @@ namespace NorreRen
                             {
                                 try
                                 {
-                                    if (blNeedToDoStop == true)
+                                    if (GlobalChkStop == true)
                                     {
                                         break;
                                     }
@@ -348,7 +348,7 @@ namespace NorreRen
                                             break;
                                         }
                                     nExtract++;
-                                    SendMessageToCallbackMethod(nExtract);
+                                    LogConsole(nExtract);
                                     MapiMessage msgmessage = pst.ExtractMessage(messageInfo);
                                     MailConversionOptions conversionOptions = new MailConversionOptions();
                                     conversionOptions.ConvertAsTnef = true;
@@ -368,7 +368,7 @@ namespace NorreRen
                                         //MSG
                                         string strActualFileName = string.Empty, strNewFilePath = string.Empty;
 
-                                        strActualFileName = GetMessageNameWithDateTimeFormat_DefaultLang(mailmsg, nExtract);
+                                        strActualFileName = SetName(mailmsg, nExtract);
                                         strNewFilePath = folderPath + @"\" + strActualFileName + ".msg";
                                         if (File.Exists(strNewFilePath))
                                         {
@@ -391,12 +391,12 @@ namespace NorreRen
                                     }
                                     else if (iSavingType == 3)
                                     {
-                                        if (iOutputType == 8)
+                                        if (GlobalDestFormatIndex == 8)
                                         {
                                             //MHTML
                                             string strActualFileName = string.Empty, strNewMailFilePath = string.Empty;
 
-                                            strActualFileName = GetMessageNameWithDateTimeFormat_DefaultLang(mailmsg, nExtract);
+                                            strActualFileName = SetName(mailmsg, nExtract);
                                             strNewMailFilePath = folderPath + @"\" + strActualFileName + ".mhtml";
                                             if (File.Exists(strNewMailFilePath))
                                             {
@@ -428,7 +428,7 @@ namespace NorreRen
                                                 MailMessage oMessage1 = MailMessage.Load(strDefaultFilePath);
                                                 string strActualFileName = string.Empty, strNewFilePath = string.Empty;
 
-                                                strActualFileName = GetMessageNameWithDateTimeFormat_DefaultLang(mailmsg, nExtract);
+                                                strActualFileName = SetName(mailmsg, nExtract);
                                                 strNewFilePath = folderPath + @"\" + strActualFileName + ".html";
                                                 if (File.Exists(strNewFilePath))
                                                 {
@@ -532,7 +532,7 @@ namespace NorreRen
                                     {
                                         //EML
                                         string strActualFileName = string.Empty, strNewFilePath = string.Empty;
-                                        strActualFileName = GetMessageNameWithDateTimeFormat_DefaultLang(mailmsg, nExtract);
+                                        strActualFileName = SetName(mailmsg, nExtract);
                                         strNewFilePath = folderPath + @"\" + strActualFileName + ".eml";
                                         if (File.Exists(strNewFilePath))
                                         {
@@ -551,7 +551,7 @@ namespace NorreRen
                                             File.Delete(strNewFilePath);
                                         else
                                             strNewFilePath = folderPath + @"\" + nExtract.ToString() + ".eml";
-                                        if (iOutputType == 4)
+                                        if (GlobalDestFormatIndex == 4)
                                             strNewFilePath += "x";
                                         mailmsg.Save(strNewFilePath, SaveOptions.DefaultEml);
                                     }
@@ -647,7 +647,7 @@ namespace NorreRen
 
                                             string strActualFileName = string.Empty, strNewFilePath = string.Empty;
 
-                                            strActualFileName = GetMessageNameWithDateTimeFormat_DefaultLang(oMessage1, nExtract);
+                                            strActualFileName = SetName(oMessage1, nExtract);
                                             strNewFilePath = folderPath + @"\" + strActualFileName + ".pdf";
                                             if (File.Exists(strNewFilePath))
                                             {
@@ -837,7 +837,7 @@ namespace NorreRen
 
                                             string strActualFileName = string.Empty, strNewFilePath = string.Empty;
 
-                                            strActualFileName = GetMessageNameWithDateTimeFormat_DefaultLang(oMessage1, nExtract);
+                                            strActualFileName = SetName(oMessage1, nExtract);
                                             strNewFilePath = folderPath + @"\" + strActualFileName + ".xps";
                                             if (File.Exists(strNewFilePath))
                                             {
@@ -963,7 +963,7 @@ namespace NorreRen
 
                                             string strActualFileName = string.Empty, strNewFilePath = string.Empty;
 
-                                            strActualFileName = GetMessageNameWithDateTimeFormat_DefaultLang(oMessage1, nExtract);
+                                            strActualFileName = SetName(oMessage1, nExtract);
                                             strNewFilePath = folderPath + @"\" + strActualFileName + ".doc";
                                             if (File.Exists(strNewFilePath))
                                             {
@@ -983,7 +983,7 @@ namespace NorreRen
                                             else
                                                 strNewFilePath = folderPath + @"\" + nExtract.ToString() + ".doc";
 
-                                            ctrlTool.ConvertFile(strHtmlName, strNewFilePath, eDirection.HTML_to_DOC);
+                                            uo.ConvertFile(strHtmlName, strNewFilePath, eDirection.HTML_to_DOC);
                                             if (File.Exists(strHtmlName))
                                                 File.Delete(strHtmlName);
                                             continue;
@@ -1085,7 +1085,7 @@ namespace NorreRen
 
                                             string strActualFileName = string.Empty, strNewFilePath = string.Empty;
 
-                                            strActualFileName = GetMessageNameWithDateTimeFormat_DefaultLang(oMessage1, nExtract);
+                                            strActualFileName = SetName(oMessage1, nExtract);
                                             strNewFilePath = folderPath + @"\" + strActualFileName + ".rtf";
                                             if (File.Exists(strNewFilePath))
                                             {
@@ -1105,7 +1105,7 @@ namespace NorreRen
                                             else
                                                 strNewFilePath = folderPath + @"\" + nExtract.ToString() + ".rtf";
 
-                                            int j = ctrlTool.ConvertFile(strHtmlName, strNewFilePath, eDirection.HTML_to_RTF);
+                                            int j = uo.ConvertFile(strHtmlName, strNewFilePath, eDirection.HTML_to_RTF);
                                             if (File.Exists(strHtmlName))
                                                 File.Delete(strHtmlName);
                                             continue;
@@ -1142,7 +1142,7 @@ namespace NorreRen
                                             catch { continue; }
                                         }
 
-                                        strActualFileName = GetMessageNameWithDateTimeFormat_DefaultLang(mailmsg, nExtract);
+                                        strActualFileName = SetName(mailmsg, nExtract);
                                         strNewFilePath = folderPath + @"\" + strActualFileName + ".eml";
                                         if (File.Exists(strNewFilePath))
                                         {

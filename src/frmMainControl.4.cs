@@ -5,6 +5,8 @@ using System.Text;
 using System.Diagnostics;
 using System.Threading;
 using System.ComponentModel;
+using System.Configuration;
+using Aspose.Email.Clients.Exchange.WebService;
 
 
 namespace NorreRen
@@ -113,7 +115,7 @@ namespace NorreRen
                     this.lblfilename.Text = strMainProgress;
                     this.lblitem.Visible = true;
                     String st = string.Empty;
-                    st = st + this.CurrentFile + SaveState.GetString(13972) + n.ToString() + SaveState.GetString(13979);
+                    st = st + this.GlobalMBoxSelectedFileName + SaveState.GetString(13972) + n.ToString() + SaveState.GetString(13979);
                     this.lblitem.Text = st;
                 }
             }
@@ -251,10 +253,10 @@ namespace NorreRen
                     this.lbllicense.Enabled = true;
 
                     this.txtLog.Clear();
-                    this.txtpst.Focus();
+                    this.txtPST.Focus();
 
                     this.lblprog.Text = string.Empty;
-                    this.txtpff.Text = string.Empty;
+                    this.txtPST.Text = string.Empty;
                     this.pbTest.Value = 0;
                     pbTest.Visible = false;
                     this.lblforawhile.Visible = false;
@@ -262,35 +264,35 @@ namespace NorreRen
                     this.lblitem.Visible = false;
 
                     this.lblApprxPST.Text = string.Empty;
-                    this.txtpst.Text = string.Empty;
+                    this.txtPST.Text = string.Empty;
                     this.lblitempro.Text = string.Empty;
                     // The abort handlers compare lbllicense's text to decide whether a run is
                     // active, so this assignment ends that state.
                     this.lbllicense.Text = SaveState.GetString(1887);
 
-                    // Clearing blnAbort keeps a new run from starting with an abort left over from
+                    // Clearing GlobalChkStop keeps a new run from starting with an abort left over from
                     // the previous one.
-                    blnAbort = false;
-                    this.btnabort.Enabled = true;
+                    GlobalChkStop = false;
+                    this.cmdConvert.Enabled = true;
                     
                     // Types 1, 6 and 12 disable source selection in the combo box.
-                    if (BLKMigrationType == 1 || BLKMigrationType == 6 || BLKMigrationType == 12)
+                    if (GlobalDestFormatIndex == 1 || GlobalDestFormatIndex == 6 || GlobalDestFormatIndex == 12)
                     {
-                        this.cbOstFiles.Enabled = false;
+                        this.cbNameConventionFormat.Enabled = false;
                     }
                     else
-                        this.cbOstFiles.Enabled = true;
+                        this.cbNameConventionFormat.Enabled = true;
 
 
                     this.btnOpen.Enabled = true;
-                    if (BLKMigrationType == 1)
+                    if (GlobalDestFormatIndex == 1)
                     {
                         this.btnOpen.Visible = true;
                         this.chkcalendar.Visible = true;
                         this.dtpselectdate.Visible = true;
                         
                     }
-                    else if (BLKMigrationType == 0)
+                    else if (GlobalDestFormatIndex == 0)
                     {
                         this.Client = null;
                         this.btnOpen.Visible = false;
@@ -298,15 +300,15 @@ namespace NorreRen
                         this.dtpselectdate.Visible = false;
                         this.strBrowseMode = SaveState.GetString(7104);
                         this.lblViaApi.Visible = false;
-                        this.cbOstFiles.Visible = false;
+                        this.cbNameConventionFormat.Visible = false;
                         this.btnOpenContentMapper.Visible = false;
-                        this.txtpff.Visible = false;
-                        this.btnconvert.Visible = false;
+                        this.txtPST.Visible = false;
+                        this.btnBrowse.Visible = false;
                         this.lblForUpload.Visible = true;
-                        this.txtPstTarget.Visible = true;
+                        this.txtPST.Visible = true;
                         this.btnPstConvert.Visible = true;
                         this.btnPstAbort.Visible = true;
-                        this.txtPstTarget.Enabled = true;
+                        this.txtPST.Enabled = true;
                         this.btnPstAbort.Enabled = true;
 
                     }
@@ -314,8 +316,8 @@ namespace NorreRen
                         this.btnOpen.Visible = false;
 
 
-                    this.txtpff.Enabled = true;
-                    this.btnconvert.Enabled = true;
+                    this.txtPST.Enabled = true;
+                    this.btnBrowse.Enabled = true;
                     intSelectedDeviceIndex = 0;
                     blnConversionStarted = false;
                     this.chkcalendar.Enabled = true;
@@ -466,13 +468,13 @@ namespace NorreRen
             
             string foldername;
             // Check wether the target file or folder. 
-            if (BLKMigrationType != 1)
+            if (GlobalDestFormatIndex != 1)
             {
-                this.txtpff.Text = string.Empty;
-                this.fbdMain.SelectedPath = string.Empty;
+                this.txtPST.Text = string.Empty;
+                this.ctlPSTFolderBrowserDlg.SelectedPath = string.Empty;
 
                 // Show open file dailog box to select the target folder.
-                if (this.fbdMain.ShowDialog() != DialogResult.OK)
+                if (this.ctlPSTFolderBrowserDlg.ShowDialog() != DialogResult.OK)
                 {
                     return;
                 }
@@ -482,11 +484,11 @@ namespace NorreRen
                 // another one. CreateDirectory accepts an existing folder, so a repeat within the
                 // same timestamp reuses it.
                 foldername = System.DateTime.Now.ToString(SaveState.GetString(14461));
-                string foldername1 = fbdMain.SelectedPath;
+                string foldername1 = ctlPSTFolderBrowserDlg.SelectedPath;
                 foldername1 += SaveState.GetString(14494) + foldername;
                 System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(foldername1);                
 
-                txtpff.Text = foldername1;
+                txtPST.Text = foldername1;
                 strBrowseMode = SaveState.GetString(7104);
             }
             else
@@ -496,20 +498,20 @@ namespace NorreRen
 
                 // Type 1 writes to a single file. The save dialog proposes a prefix followed by a
                 // timestamp. The browse mode changes only when the user confirms.
-                if (BLKMigrationType == 1)
+                if (GlobalDestFormatIndex == 1)
                 {
-                    txtpff.Text = string.Empty;
+                    txtPST.Text = string.Empty;
 
                     // Save file dailog box for conversion purpose. 
                     strMBOX = System.DateTime.Now.ToString(SaveState.GetString(14461));
                     strSaveFile = SaveState.GetString(14515) + strMBOX;
 
                     // Set target file.
-                    sfdPST.FileName = strSaveFile;
-                    if (sfdPST.ShowDialog() == DialogResult.OK)
+                    ctlPSTSaveFile.FileName = strSaveFile;
+                    if (ctlPSTSaveFile.ShowDialog() == DialogResult.OK)
                     {
 
-                        txtpff.Text = sfdPST.FileName;
+                        txtPST.Text = ctlPSTSaveFile.FileName;
                         strBrowseMode = SaveState.GetString(14534);
 
                     }
@@ -543,11 +545,11 @@ namespace NorreRen
                     MessageBoxButtons messageBoxButtons = MessageBoxButtons.YesNo;
                     DialogResult dialogResult = MessageBox.Show(strMessageBoxText, strMessageBoxCaption, messageBoxButtons, MessageBoxIcon.Question);
 
-                    // Yes sets blnAbort. No clears any earlier Yes.
+                    // Yes sets GlobalChkStop. No clears any earlier Yes.
                     if (dialogResult == DialogResult.Yes)
-                        blnAbort = true;
+                        GlobalChkStop = true;
                     else
-                        blnAbort = false;
+                        GlobalChkStop = false;
 
                     if (thStar != null)
                         thStar.Resume();
@@ -570,33 +572,39 @@ namespace NorreRen
                         return;
                     }
                     // Check wether the target file or folder
-                    if (!(this.txtpff.Text.Trim() == String.Empty))
+                    if (!(this.txtPST.Text.Trim() == String.Empty))
                     {
                         // These mode strings must match the ones assigned in BtnBrowseClick and
                         // SetControlsProperty, or neither branch starts a thread.
                         if (strBrowseMode == SaveState.GetString(7104))
                         {
                             // Types 3 and 4 share one worker, and so do types 7 and 8.
-                            if (BLKMigrationType == 3 || BLKMigrationType == 4)
-                                thStar = new Thread(ConvertPST2MBOXThread);
-                            else if (BLKMigrationType == 2)
-                                thStar = new Thread(ConvertPST2FolderThread);
-                            else if (BLKMigrationType == 5)
-                                thStar = new Thread(ProcessContentMapperThread);
-                            else if (BLKMigrationType == 6)
-                                thStar = new Thread(FolderMigrationThreadNE);
-                            else if (BLKMigrationType == 7 || BLKMigrationType == 8)
-                                thStar = new Thread(MigrationThreadType7And8);
-                            else if (BLKMigrationType == 9)
-                                thStar = new Thread(MigrationThreadType9);
-                            else if (BLKMigrationType == 10)
-                                thStar = new Thread(MigrationThreadType10);
-                            else if (BLKMigrationType == 11)
-                                thStar = new Thread(MigrationThreadType11);
-                            else if (BLKMigrationType == 12)
-                                thStar = new Thread(MigrationThreadType12);
-                            else if (BLKMigrationType == 13)
-                                thStar = new Thread(MigrationThreadType13);
+                            if (GlobalDestFormatIndex == 0)
+                            {
+                                Client = EWSClient.GetEWSClient(ConfigurationManager.AppSettings["Office365Address"], txtUserName.Text, txtPassword.Text);
+                                GlobalSelecteMailBox = Client.GetMailboxInfo();
+                                thStar = new Thread(BulkConversion);
+                            }
+                            else if (GlobalDestFormatIndex == 3 || GlobalDestFormatIndex == 4)
+                                thStar = new Thread(OStToPST);
+                            else if (GlobalDestFormatIndex == 2)
+                                thStar = new Thread(OstToTifF);
+                            else if (GlobalDestFormatIndex == 5)
+                                thStar = new Thread(OStToEPUB);
+                            else if (GlobalDestFormatIndex == 6)
+                                thStar = new Thread(OStTOMSG);
+                            else if (GlobalDestFormatIndex == 7 || GlobalDestFormatIndex == 8)
+                                thStar = new Thread(OStToCSV);
+                            else if (GlobalDestFormatIndex == 9)
+                                thStar = new Thread(OSTToMHT);
+                            else if (GlobalDestFormatIndex == 10)
+                                thStar = new Thread(OStToPDF);
+                            else if (GlobalDestFormatIndex == 11)
+                                thStar = new Thread(OSTTODoc);
+                            else if (GlobalDestFormatIndex == 12)
+                                thStar = new Thread(OStTOMBOX);
+                            else if (GlobalDestFormatIndex == 13)
+                                thStar = new Thread(OSTTotgz);
 
                             // Set the sub thread.
                             if (thStar != null)
@@ -604,24 +612,24 @@ namespace NorreRen
                                 // Disabling these controls before Start keeps a second run from
                                 // starting. SetControlsProperty enables them again.
                                 this.lbllicense.Text = SaveState.GetString(2632);
-                                this.txtpff.Enabled = false;
-                                this.btnconvert.Enabled = false;
-                                cbOstFiles.Enabled = false;
-                                btnabort.Enabled = false;
+                                this.txtPST.Enabled = false;
+                                this.btnBrowse.Enabled = false;
+                                cbNameConventionFormat.Enabled = false;
+                                cmdConvert.Enabled = false;
                             }
                             // Start sub thread.
                             thStar.Start();
                         }
                         else if (strBrowseMode == SaveState.GetString(14534))
                         {
-                            thStar = new Thread(SaveFileMigrationThread);
+                            thStar = new Thread(BulkConversionPST);
                             if (thStar != null)
                             {
                                 this.lbllicense.Text = SaveState.GetString(2632);
-                                this.txtpff.Enabled = false;
-                                this.btnconvert.Enabled = false;
-                                cbOstFiles.Enabled = false;
-                                btnabort.Enabled = false;
+                                this.txtPST.Enabled = false;
+                                this.btnBrowse.Enabled = false;
+                                cbNameConventionFormat.Enabled = false;
+                                cmdConvert.Enabled = false;
                                 btnOpen.Enabled = false;
 
                             }
@@ -679,9 +687,9 @@ namespace NorreRen
                 DialogResult dialogResult = MessageBox.Show(strMessageBoxText, strMessageBoxCaption, messageBoxButtons, MessageBoxIcon.Question);
 
                 if (dialogResult == DialogResult.Yes)
-                    blnAbort = true;
+                    GlobalChkStop = true;
                 else
-                    blnAbort = false;
+                    GlobalChkStop = false;
 
                 if (thStar != null)
                     thStar.Resume();
@@ -695,7 +703,7 @@ namespace NorreRen
         void CbOstFilesSelectedIndexChanged(object sender, EventArgs e)
         {
             // Set Combobox index to a class variable which stores it's value.
-            strSelectedIndex = cbOstFiles.SelectedIndex;
+            GlobalDateFormatIndex = cbNameConventionFormat.SelectedIndex;
         }
         #endregion
 

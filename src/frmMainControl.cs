@@ -119,7 +119,7 @@ namespace NorreRen
             //
             InitializeComponent();
 
-           this.FormClosing += new FormClosingEventHandler(frmMainControl_FormClosing);
+           this.FormClosing += new FormClosingEventHandler(Widget1MainFormFormClosing);
         }
 
         public IEWSClient Client
@@ -175,6 +175,7 @@ namespace NorreRen
         private void frmMainControl_Load(object sender, System.EventArgs e)
         {
             bool blResult = this.PopulateControls();
+            this.SetControlsProperty();
             this.CleanTemp();
         }
 
@@ -400,7 +401,7 @@ namespace NorreRen
                     catch (Exception ex)
                     {
                         MessageBox.Show(ex.Message);
-                        FileConvertedOK();
+                        SetControlsProperty();
                         return;
                     }
                 }
@@ -424,7 +425,7 @@ namespace NorreRen
 
 
                 // The UI is reset before the blocking message box is shown.
-                FileConvertedOK();
+                SetControlsProperty();
                 TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 
                 if (blDemo)
@@ -438,7 +439,7 @@ namespace NorreRen
             catch (Exception ex)
             {
                 DialogResult dr = MessageBox.Show(ex.Message);
-                FileConvertedOK();
+                SetControlsProperty();
             }           
 
         }
@@ -584,7 +585,7 @@ namespace NorreRen
                 }
 
 
-                FileConvertedOK();
+                SetControlsProperty();
                 DialogResult result = TopMostMessageBox.Show(message, this.strMessageBoxCaption);
 
                 if (blDemo)
@@ -608,7 +609,7 @@ namespace NorreRen
             catch (Exception ex)
             {
                 DialogResult dr = MessageBox.Show(ex.Message);
-                FileConvertedOK();
+                SetControlsProperty();
             }
         }
     }

@@ -15,17 +15,17 @@ namespace NorreRen
 					
 					while(i<srcMboxFiles.Count)
 					{
-						if(IsCancelled)
+						if(GlobalChkStop)
 							break;
 							
 						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 						if(iIndex != -1)
 						{
 							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-							strFolderName =strFileName;
+							GlobalMBoxSelectedFileName =strFileName;
 						}
 
-						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+						string outputdir=txtPST.Text+ @"\"+strFileName;
 
 						DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -42,14 +42,14 @@ namespace NorreRen
 
 					string strMessage;
 					
-					if(IsCancelled)
+					if(GlobalChkStop)
 						strMessage= "emails exported successfully!";
 					else
 					strMessage="All Emails Exported to PST Successfully!";
-					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
+					strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
 
-					string outputupperdir=Txtdestpath.Text;
-					ResetCursor();
+					string outputupperdir=txtPST.Text;
+					SetControlsProperty();
 
 					System.Windows.Forms.DialogResult dlgResult;
 					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
@@ -64,7 +64,7 @@ namespace NorreRen
 
 					try
 					{
-						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+						System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 					}
 					catch
 					{
@@ -84,17 +84,17 @@ namespace NorreRen
 					
 					for(int i=0; i<srcMboxFiles.Count;i++)
 					{
-						if(IsCancelled)
+						if(GlobalChkStop)
 							break;
 			
 						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 						if(iIndex != -1)
 						{
 							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-							strFolderName =strFileName;
+							GlobalMBoxSelectedFileName =strFileName;
 						}
 
-						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+						string outputdir=txtPST.Text+ @"\"+strFileName;
 
 						DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -108,14 +108,14 @@ namespace NorreRen
 					}
 
 					string strMessage;
-					if(IsCancelled)
+					if(GlobalChkStop)
 					strMessage= "emails exported successfully!";
 				else
 					strMessage="All Emails Exported to PST Successfully!";
 
-					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
-                    string outputupperdir = Txtdestpath.Text;
-					ResetCursor();
+					strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
+                    string outputupperdir = txtPST.Text;
+					SetControlsProperty();
 
 					System.Windows.Forms.DialogResult dlgResult;
 					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
@@ -130,7 +130,7 @@ namespace NorreRen
 
 					try
 					{
-						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+						System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 					}
 					catch
 					{
@@ -151,17 +151,17 @@ namespace NorreRen
 					
 					for(int i=0; i<srcMboxFiles.Count; i++)
 					{
-						if(IsCancelled)
+						if(GlobalChkStop)
 							break;
 			
 						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 						if(iIndex != -1)
 						{
 							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-							strFolderName =strFileName;
+							GlobalMBoxSelectedFileName =strFileName;
 						}
 
-						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+						string outputdir=txtPST.Text+ @"\"+strFileName;
 
 						DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -175,14 +175,14 @@ namespace NorreRen
 					}
 
 					string strMessage;
-					if(IsCancelled)
+					if(GlobalChkStop)
 						strMessage= "emails exported successfully!";
 					else
 					strMessage="All Emails Exported to PST Successfully!";
 
-					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
-                    string outputupperdir = Txtdestpath.Text;
-					ResetCursor();
+					strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
+                    string outputupperdir = txtPST.Text;
+					SetControlsProperty();
 
 					System.Windows.Forms.DialogResult dlgResult;
 					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
@@ -197,7 +197,7 @@ namespace NorreRen
 
 					try
 					{
-						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+						System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 					}
 					catch
 					{
@@ -217,17 +217,17 @@ namespace NorreRen
 				
 					for(int i=0; i<srcMboxFiles.Count; i++)
 					{
-						if(IsCancelled)
+						if(GlobalChkStop)
 							break;
 			
 						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 						if(iIndex != -1)
 						{
 							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-							strFolderName =strFileName;
+							GlobalMBoxSelectedFileName =strFileName;
 						}
 
-						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+						string outputdir=txtPST.Text+ @"\"+strFileName;
 
 						DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -241,14 +241,14 @@ namespace NorreRen
 					}
 
 					string strMessage;
-					if(IsCancelled)
+					if(GlobalChkStop)
 						strMessage= "emails exported successfully!";
 					else
 					strMessage="All Emails Exported to PST Successfully!";
 
-					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
-                    string outputupperdir = Txtdestpath.Text;
-					ResetCursor();
+					strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
+                    string outputupperdir = txtPST.Text;
+					SetControlsProperty();
 
 					System.Windows.Forms.DialogResult dlgResult;
 					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
@@ -263,7 +263,7 @@ namespace NorreRen
 
 					try
 					{
-						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+						System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 					}
 					catch
 					{
@@ -282,8 +282,8 @@ namespace NorreRen
 			{
 				try
 				{
-					ob = new SautinSoft.UseOffice();
-					ob.Serial = "YOUR-USEOFFICE-SERIAL";
+					uo = new SautinSoft.UseOffice();
+					uo.Serial = "YOUR-USEOFFICE-SERIAL";
 				}
 				catch
 				{
@@ -292,7 +292,7 @@ namespace NorreRen
 				
 				try
 				{
-					int res = ob.InitWord();
+					int res = uo.InitWord();
 					if(res==4)
 					{
 						string strInfo1 = "You need MS Word installed on your system to convert spreadsheets.";
@@ -308,17 +308,17 @@ namespace NorreRen
 
 					for(int i=0; i<srcMboxFiles.Count;i++)
 					{
-						if(IsCancelled)
+						if(GlobalChkStop)
 							break;
 			
 						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 						if(iIndex != -1)
 						{
 							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-							strFolderName =strFileName;
+							GlobalMBoxSelectedFileName =strFileName;
 						}
 
-						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+						string outputdir=txtPST.Text+ @"\"+strFileName;
 
 						DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -332,19 +332,19 @@ namespace NorreRen
 					}
 					try
 					{
-						ob.CloseWord();
+						uo.CloseWord();
 					}
 					catch{}
 
 					string strMessage;
-					if(IsCancelled)
+					if(GlobalChkStop)
 						strMessage= "emails exported successfully!";
 					else
 					strMessage="All Emails Exported to PST Successfully!";
 
-					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
-                    string outputupperdir = Txtdestpath.Text;
-					ResetCursor();
+					strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
+                    string outputupperdir = txtPST.Text;
+					SetControlsProperty();
 
 					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
@@ -358,7 +358,7 @@ namespace NorreRen
 
 					try
 					{
-						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+						System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 					}
 					catch
 					{
@@ -377,8 +377,8 @@ namespace NorreRen
 			{
 				try
 				{
-					ob = new SautinSoft.UseOffice();
-					ob.Serial = "YOUR-USEOFFICE-SERIAL";
+					uo = new SautinSoft.UseOffice();
+					uo.Serial = "YOUR-USEOFFICE-SERIAL";
 				}
 				catch
 				{
@@ -387,7 +387,7 @@ namespace NorreRen
 				
 				try
 				{
-					int res = ob.InitWord();
+					int res = uo.InitWord();
 					if(res==4)
 					{
 						string strInfo1 = "You need MS Word installed on your system to convert spreadsheets.";
@@ -403,17 +403,17 @@ namespace NorreRen
 
 					for(int i=0; i<srcMboxFiles.Count;i++)
 					{
-						if(IsCancelled)
+						if(GlobalChkStop)
 							break;
 			
 						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 						if(iIndex != -1)
 						{
 							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-							strFolderName =strFileName;
+							GlobalMBoxSelectedFileName =strFileName;
 						}
 
-						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+						string outputdir=txtPST.Text+ @"\"+strFileName;
 
 						DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -427,19 +427,19 @@ namespace NorreRen
 					}
 					try
 					{
-						ob.CloseWord();
+						uo.CloseWord();
 					}
 					catch{}
 
 					string strMessage;
-					if(IsCancelled)
+					if(GlobalChkStop)
 						strMessage= "emails exported successfully!";
 					else
 					strMessage="All Emails Exported to PST Successfully!";
 
-					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
-                    string outputupperdir = Txtdestpath.Text;
-					ResetCursor();
+					strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
+                    string outputupperdir = txtPST.Text;
+					SetControlsProperty();
 
 					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
@@ -453,7 +453,7 @@ namespace NorreRen
 
 					try
 					{
-						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+						System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 					}
 					catch
 					{
@@ -473,17 +473,17 @@ namespace NorreRen
 		{
 			for(int i=0; i<srcMboxFiles.Count;i++)
 			{
-				if(IsCancelled)
+				if(GlobalChkStop)
 					break;
 			
 				string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 				if(iIndex != -1)
 				{
 					strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-					strFolderName =strFileName;
+					GlobalMBoxSelectedFileName =strFileName;
 				}
 
-				string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+				string outputdir=txtPST.Text+ @"\"+strFileName;
 
 				DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -497,14 +497,14 @@ namespace NorreRen
 			}
 
 			string strMessage;
-			if(IsCancelled)
+			if(GlobalChkStop)
 				strMessage= "emails exported successfully!";
 			else
 				strMessage="All Emails Exported to PST Successfully!";
 
-			strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
-            string outputupperdir = Txtdestpath.Text;
-			ResetCursor();
+			strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
+            string outputupperdir = txtPST.Text;
+			SetControlsProperty();
 
 			TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
@@ -518,7 +518,7 @@ namespace NorreRen
 
 			try
 			{
-				System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+				System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 			}
 			catch
 			{
@@ -541,17 +541,17 @@ namespace NorreRen
 					
 					for(int i=0; i<srcMboxFiles.Count;i++)
 					{
-						if(IsCancelled)
+						if(GlobalChkStop)
 							break;
 			
 						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 						if(iIndex != -1)
 						{
 							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-							strFolderName =strFileName;
+							GlobalMBoxSelectedFileName =strFileName;
 						}
 
-						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+						string outputdir=txtPST.Text+ @"\"+strFileName;
 
 						DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -565,14 +565,14 @@ namespace NorreRen
 					}
 
 					string strMessage;
-					if(IsCancelled)
+					if(GlobalChkStop)
 						strMessage= "emails exported successfully!";
 					else
 					strMessage="All Emails Exported to PST Successfully!";
 
-					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
-                    string outputupperdir = Txtdestpath.Text;
-					ResetCursor();
+					strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
+                    string outputupperdir = txtPST.Text;
+					SetControlsProperty();
 
 					System.Windows.Forms.DialogResult dlgResult;
 					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
@@ -587,7 +587,7 @@ namespace NorreRen
 
 					try
 					{
-						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+						System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 					}
 					catch
 					{
@@ -607,17 +607,17 @@ namespace NorreRen
 				
 						for(int i=0; i<srcMboxFiles.Count;i++)
 						{
-						if(IsCancelled)
+						if(GlobalChkStop)
 							break;
 			
 						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 						if(iIndex != -1)
 						{
 							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-							strFolderName =strFileName;
+							GlobalMBoxSelectedFileName =strFileName;
 						}
 
-						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+						string outputdir=txtPST.Text+ @"\"+strFileName;
 
 						DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -631,7 +631,7 @@ namespace NorreRen
 
 						try
 						{
-						SetPageNumber(-1);
+						LogStatus(-1);
 
 						bool  r;
 
@@ -658,7 +658,7 @@ namespace NorreRen
 						if(iIndex1 != -1)
 							strFileName =strFileName.Remove(iIndex1,strFileName.Length-iIndex1);
 						page_no =0;
-						string  strTarGzPath = Txtdestpath.Text + @"\" + strFileName+".org.tar.gz";
+						string  strTarGzPath = txtPST.Text + @"\" + strFileName+".org.tar.gz";
 
 						//  To gzip the tar archive, simply provide a .tar.gz filename.
 						r = archiver.WriteTarGz( strTarGzPath);
@@ -667,21 +667,21 @@ namespace NorreRen
 							throw new System.InvalidOperationException("Failed to write myTarGz.tar.gz");
 						}
 						
-						SetPageNumber(-2);
+						LogStatus(-2);
 						Directory.Delete(outputdir,true);
 						}
 						catch{}
 					}
 
 					string strMessage;
-					if(IsCancelled)
+					if(GlobalChkStop)
 						strMessage= "emails exported successfully!";
 					else
 					strMessage="All Emails Exported to PST Successfully!";
 
-					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
-                    string outputupperdir = Txtdestpath.Text;
-					ResetCursor();
+					strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
+                    string outputupperdir = txtPST.Text;
+					SetControlsProperty();
 
 					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
@@ -695,7 +695,7 @@ namespace NorreRen
 
 					try
 					{
-						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+						System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 					}
 					catch
 					{
@@ -716,17 +716,17 @@ namespace NorreRen
 				
 					for(int i=0; i<srcMboxFiles.Count;i++)
 					{
-						if(IsCancelled)
+						if(GlobalChkStop)
 							break;
 			
 						string strFileName=string.Empty;int iIndex=srcMboxFiles[i].ToString().LastIndexOf('\\');
 						if(iIndex != -1)
 						{
 							strFileName=srcMboxFiles[i].ToString().Substring(iIndex+1);
-							strFolderName =strFileName;
+							GlobalMBoxSelectedFileName =strFileName;
 						}
 
-						string outputdir=Txtdestpath.Text+ @"\"+strFileName;
+						string outputdir=txtPST.Text+ @"\"+strFileName;
 
 						DirectoryInfo di = Directory.CreateDirectory(outputdir);
 
@@ -740,14 +740,14 @@ namespace NorreRen
 					}
 
 					string strMessage;
-					if(IsCancelled)
+					if(GlobalChkStop)
 						strMessage= "emails exported successfully!";
 					else
 					strMessage="All Emails Exported to PST Successfully!";
 
-					strMessage =strMessage +"\nDestination: "+Txtdestpath.Text.Trim();
-                    string outputupperdir = Txtdestpath.Text;
-					ResetCursor();
+					strMessage =strMessage +"\nDestination: "+txtPST.Text.Trim();
+                    string outputupperdir = txtPST.Text;
+					SetControlsProperty();
 
 					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
@@ -761,7 +761,7 @@ namespace NorreRen
 
 					try
 					{
-						System.Diagnostics.Process.Start(GetLogFilePath(Txtdestpath.Text.Trim()));
+						System.Diagnostics.Process.Start(GetLogFilePath(txtPST.Text.Trim()));
 					}
 					catch
 					{
