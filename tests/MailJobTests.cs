@@ -1,22 +1,188 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Aspose.Email;
+using Aspose.Email.Storage.Pst;
+using MimeKit;
 using Xunit;
 
 namespace NorreRen.Tests
 {
     public class MailJobTests
     {
+        private static string[] Files(string dest, string pattern)
+        {
+            return Directory.GetFiles(dest, pattern, SearchOption.AllDirectories).OrderBy(f => f).ToArray();
+        }
+
+        private static string Convert(int format, out string dir, string store = null)
+        {
+            dir = Session.Temp();
+            using (Session s = new Session(false, store ?? Session.MailStore(dir)))
+            {
+                string dest = s.Choose(format, dir);
+                s.Run();
+                Assert.Contains(dest, s.LastMessage);
+                return dest;
+            }
+        }
+
         [Fact]
-        public void EmlWritesOneFilePerMessage()
+        public void EmlWritesOneFilePerMessageNamedBySetName()
+        {
+            string dest = Convert(3, out string dir);
+            string inbox = Path.Combine(dest, "a.pst", "Sub-folder", "Inbox");
+            Assert.True(File.Exists(Path.Combine(inbox, "Report one_5_3_2024.eml")));
+            Assert.True(File.Exists(Path.Combine(inbox, "Report two_6_3_2024.eml")));
+            MimeMessage plan = MimeMessage.Load(Path.Combine(inbox, "Projects", "Plan_7_3_2024.eml"));
+            Assert.Equal("plan.txt", plan.Attachments.OfType<MimePart>().Single().FileName);
+        }
+
+        [Fact]
+        public void EmlxWritesEmlxFiles()
+        {
+            string dest = Convert(4, out string dir);
+            Assert.Equal(3, Files(dest, "*.emlx").Length);
+            Assert.Equal("Report one", MimeMessage.Load(Files(dest, "Report one*.emlx").Single()).Subject);
+        }
+
+        [Fact]
+        public void SameNameGetsTheItemNumber()
         {
             string dir = Session.Temp();
-            using (Session s = new Session(false, Session.MailStore(dir)))
+            string store = Session.Store(dir, "a.pst", "Inbox/1.eml", Session.Mail("Same"), "Inbox/2.eml", Session.Mail("Same"));
+            string dest = Convert(3, out dir, store);
+            string[] names = Files(dest, "*.eml").Select(Path.GetFileName).ToArray();
+            Assert.Equal(new[] { "Same_5_3_2024(2.eml", "Same_5_3_2024.eml" }, names);
+        }
+
+        [Fact]
+        public void MsgWritesOutlookMessages()
+        {
+            string dest = Convert(2, out string dir);
+            Assert.Equal(3, Files(dest, "*.msg").Length);
+            using (var msg = new MsgReader.Outlook.Storage.Message(Files(dest, "Plan*.msg").Single()))
+            {
+                Assert.Equal("Plan", msg.Subject);
+                Assert.Equal("alice@example.com", msg.Sender.Email);
+                Assert.Equal("plan.txt", msg.Attachments.OfType<MsgReader.Outlook.Storage.Attachment>().Single().FileName);
+            }
+        }
+
+        [Fact]
+        public void HtmlPutsTheHeaderBlockBeforeTheBody()
+        {
+            string dest = Convert(7, out string dir);
+            Assert.True(Files(dest, "Plan*.html").Length == 1, string.Join("|", Files(dest, "*")));
+            string html = File.ReadAllText(Files(dest, "Plan*.html").Single());
+            Assert.Matches("Date: .*<BR>From: .*alice@example.com.*<BR>To: .*bob@example.com.*<BR>Subject: Plan<BR>Attachment: plan.txt;<BR>", html);
+            Assert.True(html.IndexOf("Attachment:") < html.IndexOf("See the plan."));
+            Assert.Empty(Files(dest, "*.msg"));
+        }
+
+        [Fact]
+        public void MhtmlWritesMimeHtml()
+        {
+            string dest = Convert(8, out string dir);
+            MimeMessage mhtml = MimeMessage.Load(Files(dest, "Plan*.mhtml").Single());
+            Multipart related = Assert.IsAssignableFrom<Multipart>(mhtml.Body);
+            Assert.Equal("related", related.ContentType.MediaSubtype);
+            Assert.Contains("See the plan.", ((TextPart)related[0]).Text);
+            Assert.Equal("plan.txt", related.OfType<MimePart>().Last().FileName);
+        }
+
+        [Fact]
+        public void MboxWritesOneQuotedMboxPerFolder()
+        {
+            string dir = Session.Temp();
+            string store = Session.Store(dir, "a.pst", "Inbox/1.eml", Session.Mail("One", body: "From here on\n>From there\nFrom: not a header"),
+                "Inbox/2.eml", Session.Mail("Two"));
+            string dest = Convert(6, out dir, store);
+            string mbox = File.ReadAllText(Files(dest, "*.mbox").Single());
+            Assert.Equal(2, mbox.Split('\n').Count(l => l.StartsWith("From alice@example.com ")));
+            Assert.Contains("\n>From here on\n>>From there\nFrom: not a header\n", mbox);
+        }
+
+        [Fact]
+        public void PstWritesOneStoreWithAFolderPerSource()
+        {
+            string dir = Session.Temp();
+            string a = Session.MailStore(dir), b = Session.MailStore(dir, "b.pst");
+            string pst;
+            using (Session s = new Session(false, a, b))
+            {
+                pst = s.Choose(1, dir);
+                Assert.Equal(Path.Combine(dir, "out.pst"), pst);
+                s.Run();
+            }
+            using (PersonalStorage store = PersonalStorage.FromFile(pst))
+            {
+                Assert.Equal(new[] { "a", "b" }, store.RootFolder.GetSubFolders().Select(f => f.DisplayName));
+                FolderInfo inbox = store.RootFolder.GetSubFolder("b").GetSubFolder("Sub-folder").GetSubFolder("Inbox");
+                Assert.Equal(2, inbox.ContentCount);
+                MailMessage plan = store.ExtractMessage(inbox.GetSubFolder("Projects").GetContents(0, 10)[0]).ToMailMessage(null);
+                Assert.Equal("Plan", plan.Subject);
+                Assert.Equal("plan.txt", Aspose.Email.Mapi.MapiMessage.FromMailMessage(plan).Attachments.Single().FileName);
+            }
+        }
+
+        [Fact]
+        public void StopAnsweredYesEndsTheRunBetweenItems()
+        {
+            string dir = Session.Temp();
+            string[] entries = Enumerable.Range(1, 300).SelectMany(i => new[] { "Inbox/" + i.ToString("D3") + ".eml", Session.Mail("M" + i) }).ToArray();
+            using (Session s = new Session(false, Session.Store(dir, "a.pst", entries)))
+            {
+                string dest = s.Choose(3, dir);
+                s.Click("cmdConvert");
+                while (!Directory.Exists(dest) || Files(dest, "*.eml").Length == 0)
+                    System.Threading.Thread.Sleep(10);
+                s.Click("cmdStop");
+                s.Wait();
+                Assert.InRange(Files(dest, "*.eml").Length, 1, 299);
+                Assert.Equal("emails exported successfully!\nDestination: " + dest, s.LastMessage);
+            }
+        }
+
+        [Fact]
+        public void TrialWritesAtMost25ItemsAFolderThenAsksToBuy()
+        {
+            string dir = Session.Temp();
+            string[] entries = Enumerable.Range(1, 30).SelectMany(i => new[] { "Inbox/" + i.ToString("D3") + ".eml", Session.Mail("M" + i) }).ToArray();
+            using (Session s = new Session(true, Session.Store(dir, "a.pst", entries)))
             {
                 string dest = s.Choose(3, dir);
                 s.Run();
-                string inbox = Path.Combine(dest, "a.pst", "Sub-folder", "Inbox");
-                Assert.True(File.Exists(Path.Combine(inbox, "Report one_5_3_2024.eml")), string.Join(";", Directory.GetFiles(dest, "*", SearchOption.AllDirectories)));
-                Assert.Contains("All Emails Exported", s.Messages[s.Messages.Count - 1]);
+                Assert.Equal(25, Files(dest, "*.eml").Length);
+                Assert.StartsWith("You can remove demo.", s.LastMessage);
+            }
+        }
+
+        [Fact]
+        public void SetNameFollowsTheChosenPattern()
+        {
+            string dir = Session.Temp();
+            string path = Path.Combine(dir, "m.eml");
+            File.WriteAllText(path, Session.Mail("Q: a/b"));
+            MailMessage message = MailMessage.Load(path);
+            File.WriteAllText(path, "To: bob@example.com\nDate: Tue, 05 Mar 2024 09:07:03 +0000\n\nno subject\n");
+            MailMessage bare = MailMessage.Load(path);
+            using (Session s = new Session(false, Session.MailStore(dir)))
+            {
+                MethodInfo setName = typeof(frmMainControl).GetMethod("SetName", BindingFlags.Instance | BindingFlags.NonPublic);
+                string from = "_Alice Smith_ _alice@example.com_";
+                string[] expected = { "Q_ a_b_5_3_2024", from + "_Q_ a_b_2024_3_5", from + "_Q_ a_b_5_3_2024", "5_3_2024_" + from + "_Q_ a_b",
+                    "2024_3_5_9_7_0_" + from + "_Q_ a_b", "2024_3_5_97", from + "_2024_3_5_97", "3_5_2024_Q_ a_b_" + from,
+                    "2024_3_5_" + from + "_Q_ a_b", "7" };
+                for (int i = 0; i < expected.Length; i++)
+                {
+                    s.Ui(() => s.Get<ComboBox>("cbNameConventionFormat").SelectedIndex = i);
+                    Assert.Equal(expected[i], setName.Invoke(s.Form, new object[] { message, 7 }));
+                }
+                s.Ui(() => s.Get<ComboBox>("cbNameConventionFormat").SelectedIndex = 1);
+                Assert.Equal("__2024_3_5", setName.Invoke(s.Form, new object[] { bare, 7 }));
             }
         }
     }

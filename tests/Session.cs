@@ -26,7 +26,7 @@ namespace NorreRen.Tests
         public readonly List<string> Messages = new List<string>();
         public DialogResult Answer = DialogResult.Yes;
         public string DialogPath;
-        private readonly Thread ui;
+        private readonly Thread ui, answerer;
         private volatile bool done;
 
         public Session(bool trial, params string[] stores)
@@ -45,7 +45,8 @@ namespace NorreRen.Tests
             ui.Start();
             Assert.True(shown.WaitOne(30000), "the window did not open");
             Form = form;
-            new Thread(AnswerDialogs) { IsBackground = true }.Start();
+            answerer = new Thread(AnswerDialogs) { IsBackground = true };
+            answerer.Start();
         }
 
         public static string Temp()
@@ -133,6 +134,8 @@ namespace NorreRen.Tests
             while (!done)
             {
                 Thread.Sleep(50);
+                if (done)
+                    return;
                 Form[] forms;
                 try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
                 catch (InvalidOperationException) { continue; }
@@ -162,7 +165,12 @@ namespace NorreRen.Tests
                 if (owner is FolderBrowserDialog)
                     typeof(FolderBrowserDialog).GetField("selectedPath", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, DialogPath);
                 else
-                    ((FileDialog)owner).FileName = DialogPath;
+                {
+                    Control name = (Control)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+                    Button save = (Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+                    f.Invoke((Action)(() => { name.Text = DialogPath; save.PerformClick(); }));
+                    return;
+                }
                 f.Invoke((Action)(() => f.DialogResult = DialogResult.OK));
             }
         }
@@ -173,6 +181,7 @@ namespace NorreRen.Tests
             try { Ui(() => Form.Close()); } catch (ObjectDisposedException) { } catch (InvalidOperationException) { }
             ui.Join(30000);
             done = true;
+            answerer.Join();
         }
     }
 }
