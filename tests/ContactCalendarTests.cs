@@ -30,21 +30,11 @@ namespace NorreRen.Tests
                 "Calendar/2.ics", Event("e2@example.com", "20240311T140000", "Review"));
         }
 
-        private static string Convert(int format, string dir)
-        {
-            using (Session s = new Session(false, Store(dir)))
-            {
-                string dest = s.Choose(format, dir);
-                s.Run();
-                Assert.Contains(dest, s.LastMessage);
-                return dest;
-            }
-        }
-
         [Fact]
         public void VCardWritesOnlyContactFolders()
         {
-            string dest = Convert(12, Session.Temp());
+            string dir = Session.Temp();
+            string dest = Session.Convert(12, dir, Store(dir));
             string file = Directory.GetFiles(dest, "*", SearchOption.AllDirectories).Single();
             Assert.Equal("Contacts.vcf", Path.GetFileName(file));
             string[] cards = Regex.Matches(File.ReadAllText(file), "BEGIN:VCARD(.*?)END:VCARD", RegexOptions.Singleline).Cast<Match>().Select(m => m.Groups[1].Value).Where(c => c.Contains("FN:")).ToArray();
@@ -58,7 +48,8 @@ namespace NorreRen.Tests
         [Fact]
         public void TgzKeepsDatedEmlAndOneCalendarFileOfBothEvents()
         {
-            string dest = Convert(13, Session.Temp());
+            string dir = Session.Temp();
+            string dest = Session.Convert(13, dir, Store(dir));
             string eml = Directory.GetFiles(dest, "Report one*.eml", SearchOption.AllDirectories).Single();
             Assert.Equal(new DateTimeOffset(2024, 3, 5, 9, 7, 0, TimeSpan.Zero), new DateTimeOffset(File.GetLastWriteTime(eml)));
             string ics = Directory.GetFiles(dest, "*.ics", SearchOption.AllDirectories).Single();

@@ -9,18 +9,6 @@ namespace NorreRen.Tests
 {
     public class DocumentJobTests
     {
-        private static string Convert(int format)
-        {
-            string dir = Session.Temp();
-            using (Session s = new Session(false, Session.MailStore(dir)))
-            {
-                string dest = s.Choose(format, dir);
-                s.Run();
-                Assert.Contains(dest, s.LastMessage);
-                return dest;
-            }
-        }
-
         private static string Single(string dest, string pattern)
         {
             return Directory.GetFiles(dest, pattern, SearchOption.AllDirectories).Single();
@@ -41,7 +29,7 @@ namespace NorreRen.Tests
         [Fact]
         public void PdfHoldsTheHeaderAndBodyAndEmbedsTheAttachment()
         {
-            string dest = Convert(5);
+            string dest = Session.Convert(5);
             string plain = Output("pdftotext", "\"" + Single(dest, "Report one*.pdf") + "\" -");
             Assert.Contains("Subject: Report one", plain);
             Assert.Contains("the report is ready.", plain);
@@ -54,7 +42,7 @@ namespace NorreRen.Tests
         [Fact]
         public void XpsPageHoldsTheMessageText()
         {
-            string dest = Convert(9);
+            string dest = Session.Convert(9);
             using (ZipArchive xps = ZipFile.OpenRead(Single(dest, "Report one*.xps")))
             using (StreamReader page = new StreamReader(xps.GetEntry("Documents/1/Pages/1.fpage").Open()))
             {
@@ -69,7 +57,7 @@ namespace NorreRen.Tests
         {
             foreach (int format in new[] { 10, 11 })
             {
-                string file = Single(Convert(format), "Report two*." + (format == 10 ? "doc" : "rtf"));
+                string file = Single(Session.Convert(format), "Report two*." + (format == 10 ? "doc" : "rtf"));
                 string text = Output("soffice", "--headless --cat \"" + file + "\"");
                 Assert.Contains("Subject: Report two", text);
                 Assert.Contains("the report is ready.", text);

@@ -17,22 +17,10 @@ namespace NorreRen.Tests
             return Directory.GetFiles(dest, pattern, SearchOption.AllDirectories).OrderBy(f => f).ToArray();
         }
 
-        private static string Convert(int format, out string dir, string store = null)
-        {
-            dir = Session.Temp();
-            using (Session s = new Session(false, store ?? Session.MailStore(dir)))
-            {
-                string dest = s.Choose(format, dir);
-                s.Run();
-                Assert.Contains(dest, s.LastMessage);
-                return dest;
-            }
-        }
-
         [Fact]
         public void EmlWritesOneFilePerMessageNamedBySetName()
         {
-            string dest = Convert(3, out string dir);
+            string dest = Session.Convert(3);
             string inbox = Path.Combine(dest, "a.pst", "Sub-folder", "Inbox");
             Assert.True(File.Exists(Path.Combine(inbox, "Report one_5_3_2024.eml")));
             Assert.True(File.Exists(Path.Combine(inbox, "Report two_6_3_2024.eml")));
@@ -43,7 +31,7 @@ namespace NorreRen.Tests
         [Fact]
         public void EmlxWritesEmlxFiles()
         {
-            string dest = Convert(4, out string dir);
+            string dest = Session.Convert(4);
             Assert.Equal(3, Files(dest, "*.emlx").Length);
             Assert.Equal("Report one", MimeMessage.Load(Files(dest, "Report one*.emlx").Single()).Subject);
         }
@@ -53,7 +41,7 @@ namespace NorreRen.Tests
         {
             string dir = Session.Temp();
             string store = Session.Store(dir, "a.pst", "Inbox/1.eml", Session.Mail("Same"), "Inbox/2.eml", Session.Mail("Same"));
-            string dest = Convert(3, out dir, store);
+            string dest = Session.Convert(3, dir, store);
             string[] names = Files(dest, "*.eml").Select(Path.GetFileName).ToArray();
             Assert.Equal(new[] { "Same_5_3_2024(2.eml", "Same_5_3_2024.eml" }, names);
         }
@@ -61,7 +49,7 @@ namespace NorreRen.Tests
         [Fact]
         public void MsgWritesOutlookMessages()
         {
-            string dest = Convert(2, out string dir);
+            string dest = Session.Convert(2);
             Assert.Equal(3, Files(dest, "*.msg").Length);
             using (var msg = new MsgReader.Outlook.Storage.Message(Files(dest, "Plan*.msg").Single()))
             {
@@ -74,7 +62,7 @@ namespace NorreRen.Tests
         [Fact]
         public void HtmlPutsTheHeaderBlockBeforeTheBody()
         {
-            string dest = Convert(7, out string dir);
+            string dest = Session.Convert(7);
             Assert.True(Files(dest, "Plan*.html").Length == 1, string.Join("|", Files(dest, "*")));
             string html = File.ReadAllText(Files(dest, "Plan*.html").Single());
             Assert.Matches("Date: .*<BR>From: .*alice@example.com.*<BR>To: .*bob@example.com.*<BR>Subject: Plan<BR>Attachment: plan.txt;<BR>", html);
@@ -85,7 +73,7 @@ namespace NorreRen.Tests
         [Fact]
         public void MhtmlWritesMimeHtml()
         {
-            string dest = Convert(8, out string dir);
+            string dest = Session.Convert(8);
             MimeMessage mhtml = MimeMessage.Load(Files(dest, "Plan*.mhtml").Single());
             Multipart related = Assert.IsAssignableFrom<Multipart>(mhtml.Body);
             Assert.Equal("related", related.ContentType.MediaSubtype);
@@ -99,7 +87,7 @@ namespace NorreRen.Tests
             string dir = Session.Temp();
             string store = Session.Store(dir, "a.pst", "Inbox/1.eml", Session.Mail("One", body: "From here on\n>From there\nFrom: not a header"),
                 "Inbox/2.eml", Session.Mail("Two"));
-            string dest = Convert(6, out dir, store);
+            string dest = Session.Convert(6, dir, store);
             string mbox = File.ReadAllText(Files(dest, "*.mbox").Single());
             Assert.Equal(2, mbox.Split('\n').Count(l => l.StartsWith("From alice@example.com ")));
             Assert.Contains("\n>From here on\n>>From there\nFrom: not a header\n", mbox);
@@ -132,8 +120,7 @@ namespace NorreRen.Tests
         public void StopAnsweredYesEndsTheRunBetweenItems()
         {
             string dir = Session.Temp();
-            string[] entries = Enumerable.Range(1, 300).SelectMany(i => new[] { "Inbox/" + i.ToString("D3") + ".eml", Session.Mail("M" + i) }).ToArray();
-            using (Session s = new Session(false, Session.Store(dir, "a.pst", entries)))
+            using (Session s = new Session(false, Session.Inbox(dir, 300)))
             {
                 string dest = s.Choose(3, dir);
                 s.Click("cmdConvert");
@@ -150,8 +137,7 @@ namespace NorreRen.Tests
         public void TrialWritesAtMost25ItemsAFolderThenAsksToBuy()
         {
             string dir = Session.Temp();
-            string[] entries = Enumerable.Range(1, 30).SelectMany(i => new[] { "Inbox/" + i.ToString("D3") + ".eml", Session.Mail("M" + i) }).ToArray();
-            using (Session s = new Session(true, Session.Store(dir, "a.pst", entries)))
+            using (Session s = new Session(true, Session.Inbox(dir, 30)))
             {
                 string dest = s.Choose(3, dir);
                 s.Run();

@@ -84,6 +84,32 @@ namespace NorreRen.Tests
                 "Inbox/Projects/1.eml", Mail("Plan", "Thu, 07 Mar 2024 11:00:00 +0000", "See the plan.", "plan.txt"));
         }
 
+        /// <summary>A store whose Inbox holds count messages.</summary>
+        public static string Inbox(string dir, int count)
+        {
+            return Store(dir, "a.pst", Enumerable.Range(1, count).SelectMany(i => new[] { "Inbox/" + i.ToString("D3") + ".eml", Mail("M" + i) }).ToArray());
+        }
+
+        /// <summary>Converts the store from the start button, as a user would, and returns the
+        /// destination that the closing message names.</summary>
+        public static string Convert(int format, string dir, string store)
+        {
+            using (Session s = new Session(false, store))
+            {
+                string dest = s.Choose(format, dir);
+                s.Run();
+                Assert.Contains(dest, s.LastMessage);
+                return dest;
+            }
+        }
+
+        /// <summary>Converts a new MailStore.</summary>
+        public static string Convert(int format)
+        {
+            string dir = Temp();
+            return Convert(format, dir, MailStore(dir));
+        }
+
         public T Get<T>(string field)
         {
             return (T)typeof(frmMainControl).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Form);
