@@ -578,13 +578,15 @@ namespace NorreRen
                         // SetControlsProperty, or neither branch starts a thread.
                         if (strBrowseMode == SaveState.GetString(7104))
                         {
-                            // Types 3 and 4 share one worker, and so do types 7 and 8.
+                            // Office 365 signs in before its worker starts, with the service
+                            // address from the settings.
                             if (GlobalDestFormatIndex == 0)
                             {
                                 Client = EWSClient.GetEWSClient(ConfigurationManager.AppSettings["Office365Address"], txtUserName.Text, txtPassword.Text);
                                 GlobalSelecteMailBox = Client.GetMailboxInfo();
                                 thStar = new Thread(BulkConversion);
                             }
+                            // Types 3 and 4 share one worker, and so do types 7 and 8.
                             else if (GlobalDestFormatIndex == 3 || GlobalDestFormatIndex == 4)
                                 thStar = new Thread(OStToPST);
                             else if (GlobalDestFormatIndex == 2)
