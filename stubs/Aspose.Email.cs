@@ -51,7 +51,7 @@ namespace Aspose.Email
         internal MimeMessage Mime;
         internal MailMessage(MimeMessage mime) { Mime = mime; }
 
-        public string Subject { get { return Mime.Subject; } set { Mime.Subject = value; } }
+        public string Subject { get { return Mime.Subject; } }
         public MailAddress From { get { MailboxAddress m = Mime.From.Mailboxes.FirstOrDefault(); return m == null ? null : new MailAddress(m); } }
         public MailAddressCollection To { get { return new MailAddressCollection(Mime.To); } }
         public MailAddressCollection CC { get { return new MailAddressCollection(Mime.Cc); } }

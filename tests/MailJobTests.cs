@@ -151,9 +151,11 @@ namespace NorreRen.Tests
         {
             string dir = Session.Temp();
             string path = Path.Combine(dir, "m.eml");
-            File.WriteAllText(path, Session.Mail("Q: a/b"));
+            DateTimeOffset local = new DateTimeOffset(new DateTime(2024, 3, 5, 9, 7, 0, DateTimeKind.Local));
+            string date = local.ToString("ddd, dd MMM yyyy HH:mm:ss ", System.Globalization.CultureInfo.InvariantCulture) + (local.Offset < TimeSpan.Zero ? "-" : "+") + local.Offset.ToString("hhmm");
+            File.WriteAllText(path, Session.Mail("Q: a/b", date));
             MailMessage message = MailMessage.Load(path);
-            File.WriteAllText(path, "To: bob@example.com\nDate: Tue, 05 Mar 2024 09:07:03 +0000\n\nno subject\n");
+            File.WriteAllText(path, "To: bob@example.com\nDate: " + date + "\n\nno subject\n");
             MailMessage bare = MailMessage.Load(path);
             using (Session s = new Session(false, Session.MailStore(dir)))
             {
