@@ -89,14 +89,15 @@ namespace Aspose.Email.Storage.Pst
 
         public MapiMessage ExtractMessage(MessageInfo info)
         {
-            string text = Read(info.EntryName);
             if (info.EntryName.EndsWith(".vcf", StringComparison.OrdinalIgnoreCase))
             {
+                string text = Read(info.EntryName);
                 MapiContact contact = new MapiContact(text);
                 return new MapiMessage(contact, contact.NameInfo.DisplayName, DateTime.Now, text);
             }
             if (info.EntryName.EndsWith(".ics", StringComparison.OrdinalIgnoreCase))
             {
+                string text = Read(info.EntryName);
                 Match summary = Regex.Match(text, @"^SUMMARY[^:\r\n]*:(.*?)\r?$", RegexOptions.Multiline);
                 Match start = Regex.Match(text, @"^DTSTART[^:\r\n]*:(\d{8}(T\d{6})?)", RegexOptions.Multiline);
                 DateTime date = DateTime.Now;
