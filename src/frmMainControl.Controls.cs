@@ -88,6 +88,8 @@ namespace NorreRen
             this.cmdStop = Place(new Button(), 110, 145, 90, "Stop");
             this.cmdStop.Click += new EventHandler(this.btnOpenClick);
             this.pictureBox1 = Place(new PictureBox(), 210, 145, 32);
+            this.pictureBox1.Height = this.cmdStop.Height;
+            this.pictureBox1.BorderStyle = BorderStyle.FixedSingle;
             this.pictureBox1.Click += new EventHandler(this.btnabortClick);
             this.btnPstConvert = Place(new Button(), 250, 145, 90, "Upload");
             this.btnPstConvert.Click += new EventHandler(this.btnabortClick);
