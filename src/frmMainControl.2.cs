@@ -12,10 +12,12 @@ namespace NorreRen
         /// When the output file has grown past the selected limit, closes it, creates the next
         /// numbered file, rebuilds the current folder path inside it and hands the leaf back
         /// through folderInfo_Write so the caller keeps writing there. Below the limit nothing
-        /// changes. Every exception is swallowed here.
+        /// changes. An exception in the size check is swallowed here; one after the open file
+        /// was closed passes to the caller, as nothing can be written then.
         /// </summary>
         public void CheckPstSize(ref FolderInfo folderInfo_Write, string strTreePath, string strCurrentFolder, FolderInfo folderInfo)
         {
+            bool blRollover = false;
             try
             {
 
@@ -51,6 +53,7 @@ namespace NorreRen
                     // The open storage is disposed before its replacement is created. The field is
                     // reassigned only after the new file exists.
                     GlobalPST.Dispose();
+                    blRollover = true;
 
                     string newFilePath = GlobalPSTfileName1;
                     // Drops the last four characters, assuming a four-character extension, so
@@ -85,7 +88,7 @@ namespace NorreRen
                         folderInfo_Write = newFolder;
                         folderInfo_Write_Original = folderInfo_Write;
                     }
-                    catch { }
+                    catch { throw; }
 
                     try
                     {
@@ -126,8 +129,8 @@ namespace NorreRen
                                 {
                                     // This is a prefix test, so any class starting with
                                     // "IPF.Appointment" gets a plain appointment folder. A null
-                                    // ContainerClass throws and ends the walk through the catch.
-                                    if (folderInfo.ContainerClass.IndexOf("IPF.Appointment", 0) == 0)
+                                    // ContainerClass gets a folder without a class.
+                                    if (folderInfo.ContainerClass != null && folderInfo.ContainerClass.IndexOf("IPF.Appointment", 0) == 0)
                                     {
                                         FolderInfo folderNew = folderInfo_Write.AddSubFolder(strPath, "IPF.Appointment");
                                         folderInfo_Write = folderNew;
@@ -154,10 +157,14 @@ namespace NorreRen
                             }
                         }
                     }
-                    catch { }
+                    catch { throw; }
                 }
             }
-            catch { }
+            catch
+            {
+                if (blRollover)
+                    throw;
+            }
         }
 
         /// <summary>
@@ -178,11 +185,11 @@ namespace NorreRen
                     // When NameInfo is null, the first line throws before anything is appended,
                     // and the catch writes the same five empty columns so later columns stay in
                     // place.
-                    strSet += ch + mapiContact.NameInfo.DisplayNamePrefix + ch + chSplitComma;
-                    strSet += ch + mapiContact.NameInfo.GivenName + ch + chSplitComma;
-                    strSet += ch + mapiContact.NameInfo.MiddleName + ch + chSplitComma;
-                    strSet += ch + mapiContact.NameInfo.Surname + ch + chSplitComma;
-                    strSet += ch + mapiContact.NameInfo.Generation + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.NameInfo.DisplayNamePrefix) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.NameInfo.GivenName) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.NameInfo.MiddleName) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.NameInfo.Surname) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.NameInfo.Generation) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -197,9 +204,9 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.ProfessionalInfo.CompanyName + ch + chSplitComma;
-                    strSet += ch + mapiContact.ProfessionalInfo.DepartmentName + ch + chSplitComma;
-                    strSet += ch + mapiContact.ProfessionalInfo.Title + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.ProfessionalInfo.CompanyName) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.ProfessionalInfo.DepartmentName) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.ProfessionalInfo.Title) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -210,7 +217,7 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.PhysicalAddresses.WorkAddress.Street + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Street) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -221,10 +228,10 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.PhysicalAddresses.WorkAddress.City + ch + chSplitComma;
-                    strSet += ch + mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince + ch + chSplitComma;
-                    strSet += ch + mapiContact.PhysicalAddresses.WorkAddress.PostalCode + ch + chSplitComma;
-                    strSet += ch + mapiContact.PhysicalAddresses.WorkAddress.Country + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.WorkAddress.City) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.WorkAddress.PostalCode) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Country) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -236,7 +243,7 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.PhysicalAddresses.HomeAddress.Street + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Street) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -247,10 +254,10 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.PhysicalAddresses.HomeAddress.City + ch + chSplitComma;
-                    strSet += ch + mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince + ch + chSplitComma;
-                    strSet += ch + mapiContact.PhysicalAddresses.HomeAddress.PostalCode + ch + chSplitComma;
-                    strSet += ch + mapiContact.PhysicalAddresses.HomeAddress.Country + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.HomeAddress.City) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.HomeAddress.PostalCode) + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Country) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -271,7 +278,7 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.ElectronicAddresses.BusinessFax.FaxNumber + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.ElectronicAddresses.BusinessFax.FaxNumber) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -280,7 +287,7 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.Telephones.BusinessTelephoneNumber + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.Telephones.BusinessTelephoneNumber) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -294,7 +301,7 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.Telephones.HomeTelephoneNumber + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.Telephones.HomeTelephoneNumber) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -305,7 +312,7 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.Telephones.MobileTelephoneNumber + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.Telephones.MobileTelephoneNumber) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -335,7 +342,7 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.ElectronicAddresses.Email1.EmailAddress + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.ElectronicAddresses.Email1.EmailAddress) + ch + chSplitComma;
                 }
                 catch
                 {
@@ -374,7 +381,7 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.PersonalInfo.Notes + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PersonalInfo.Notes) + ch + chSplitComma;
                 }
                 catch { strSet += ch + "" + ch + chSplitComma; }
 
@@ -409,13 +416,21 @@ namespace NorreRen
 
                 try
                 {
-                    strSet += ch + mapiContact.PersonalInfo.SpouseName + ch + chSplitComma;
+                    strSet += ch + CsvText(mapiContact.PersonalInfo.SpouseName) + ch + chSplitComma;
                 }
                 catch { strSet += ch + "" + ch + chSplitComma; }
             }
             catch { }
 
             return strSet;
+        }
+
+        /// <summary>
+        /// A value for a quoted CSV column: each quote is doubled, as CSV escapes it.
+        /// </summary>
+        private static string CsvText(string value)
+        {
+            return value == null ? string.Empty : value.Replace("\"", "\"\"");
         }
     }
 }

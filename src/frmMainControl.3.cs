@@ -142,7 +142,7 @@ namespace NorreRen
                         }
                         else
                         {
-                            if (folderInfo.ContainerClass.IndexOf(compoGlobalVar.c_ContactClass, 0) == 0)
+                            if (folderInfo.ContainerClass != null && folderInfo.ContainerClass.IndexOf(compoGlobalVar.c_ContactClass, 0) == 0)
                             {
                                 //CONTACT
                                 FolderInfo f = folderInfo_Write.AddSubFolder(strFolderName, compoGlobalVar.c_ContactClass);
@@ -192,6 +192,7 @@ namespace NorreRen
                         }
                         catch (Exception)
                         {
+                            throw;
                         }
                     }
                 }
@@ -213,9 +214,10 @@ namespace NorreRen
                                     strFolderPath += compoGlobalVar.c_StrCalenderFileName;
                                     if (Directory.Exists(strFolderPath))
                                     {
+                                        string strBaseFolderPath = strFolderPath;
                                         for (int i = 1; i < 200; i++)
                                         {
-                                            strFolderPath += i.ToString();
+                                            strFolderPath = strBaseFolderPath + i.ToString();
                                             if (!Directory.Exists(strFolderPath))
                                             {
                                                 break;
@@ -228,7 +230,7 @@ namespace NorreRen
                                     }
                                 }
                         }
-                        catch { }
+                        catch { throw; }
                         if (blIsCalendar == false)
                         {
                             if (iSavingType != 10)
@@ -476,7 +478,7 @@ namespace NorreRen
                                                 string strData = string.Empty, strInfo = string.Empty;
                                                 try
                                                 {
-                                                    strInfo = oMessage1.BodyEncoding.ToString();
+                                                    strInfo = "utf-8";
                                                 }
                                                 catch { }
                                                 strData = "<HTML><HEAD>" + "<META http-equiv=Content-Type content=\"text/html; charset=" + strInfo + "\"></HEAD><BODY>";
@@ -490,31 +492,31 @@ namespace NorreRen
                                                 try
                                                 {
                                                     if (oMessage1.From.ToString().Length > 0)
-                                                        strData = strData + "From: " + oMessage1.From.ToString() + "<BR>";
+                                                        strData = strData + "From: " + System.Net.WebUtility.HtmlEncode(oMessage1.From.ToString()) + "<BR>";
                                                 }
                                                 catch { }
                                                 try
                                                 {
                                                     if (oMessage1.To.ToString().Length > 0)
-                                                        strData = strData + "To: " + oMessage1.To.ToString() + "<BR>";
+                                                        strData = strData + "To: " + System.Net.WebUtility.HtmlEncode(oMessage1.To.ToString()) + "<BR>";
                                                 }
                                                 catch { }
                                                 try
                                                 {
                                                     if (oMessage1.CC.Count > 0)
-                                                        strData = strData + "CC: " + oMessage1.CC.ToString() + "<BR>";
+                                                        strData = strData + "CC: " + System.Net.WebUtility.HtmlEncode(oMessage1.CC.ToString()) + "<BR>";
                                                 }
                                                 catch { }
                                                 try
                                                 {
                                                     if (oMessage1.Bcc.Count > 0)
-                                                        strData = strData + "Bcc: " + oMessage1.Bcc.ToString() + "<BR>";
+                                                        strData = strData + "Bcc: " + System.Net.WebUtility.HtmlEncode(oMessage1.Bcc.ToString()) + "<BR>";
                                                 }
                                                 catch { }
                                                 try
                                                 {
                                                     if (oMessage1.Subject.ToString().Length > 0)
-                                                        strData = strData + "Subject: " + oMessage1.Subject.ToString() + "<BR>";
+                                                        strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
                                                 }
                                                 catch { }
                                                 if (strAttachment.Length > 0)
@@ -525,7 +527,11 @@ namespace NorreRen
                                                 File.WriteAllBytes(converted_msg, System.Text.Encoding.UTF8.GetBytes(strData));
                                                 continue;
                                             }
-                                            catch { }
+                                            catch
+                                            {
+                                                if (File.Exists(strDefaultFilePath))
+                                                    File.Delete(strDefaultFilePath);
+                                            }
                                         }
                                     }
                                     else if (iSavingType == 2)
@@ -598,7 +604,7 @@ namespace NorreRen
                                             string strData = string.Empty, strInfo = string.Empty;
                                             try
                                             {
-                                                strInfo = oMessage1.BodyEncoding.ToString();
+                                                strInfo = "utf-8";
                                             }
                                             catch { }
                                             strData = "<HTML><HEAD>" + "<META http-equiv=Content-Type content=\"text/html; charset=" + strInfo + "\"></HEAD><BODY>";
@@ -611,31 +617,31 @@ namespace NorreRen
                                             try
                                             {
                                                 if (oMessage1.From.ToString().Length > 0)
-                                                    strData = strData + "From: " + oMessage1.From.ToString() + "<BR>";
+                                                    strData = strData + "From: " + System.Net.WebUtility.HtmlEncode(oMessage1.From.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.To.ToString().Length > 0)
-                                                    strData = strData + "To: " + oMessage1.To.ToString() + "<BR>";
+                                                    strData = strData + "To: " + System.Net.WebUtility.HtmlEncode(oMessage1.To.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.CC.Count > 0)
-                                                    strData = strData + "CC: " + oMessage1.CC.ToString() + "<BR>";
+                                                    strData = strData + "CC: " + System.Net.WebUtility.HtmlEncode(oMessage1.CC.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.Bcc.Count > 0)
-                                                    strData = strData + "Bcc: " + oMessage1.Bcc.ToString() + "<BR>";
+                                                    strData = strData + "Bcc: " + System.Net.WebUtility.HtmlEncode(oMessage1.Bcc.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.Subject.ToString().Length > 0)
-                                                    strData = strData + "Subject: " + oMessage1.Subject.ToString() + "<BR>";
+                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             if (strAttachment.Length > 0)
@@ -723,6 +729,8 @@ namespace NorreRen
                                                 catch { }
                                             }
                                             stamper.Close();
+                                            r.Close();
+                                            fs.Close();
                                             if (File.Exists(opdfName))
                                                 if (message.Attachments.Count > 0)
                                                 {
@@ -800,31 +808,31 @@ namespace NorreRen
                                             try
                                             {
                                                 if (oMessage1.From.ToString().Length > 0)
-                                                    strData = strData + "From: " + oMessage1.From.ToString() + "<BR>";
+                                                    strData = strData + "From: " + System.Net.WebUtility.HtmlEncode(oMessage1.From.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.To.ToString().Length > 0)
-                                                    strData = strData + "To: " + oMessage1.To.ToString() + "<BR>";
+                                                    strData = strData + "To: " + System.Net.WebUtility.HtmlEncode(oMessage1.To.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.CC.Count > 0)
-                                                    strData = strData + "CC: " + oMessage1.CC.ToString() + "<BR>";
+                                                    strData = strData + "CC: " + System.Net.WebUtility.HtmlEncode(oMessage1.CC.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.Bcc.Count > 0)
-                                                    strData = strData + "Bcc: " + oMessage1.Bcc.ToString() + "<BR>";
+                                                    strData = strData + "Bcc: " + System.Net.WebUtility.HtmlEncode(oMessage1.Bcc.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.Subject.ToString().Length > 0)
-                                                    strData = strData + "Subject: " + oMessage1.Subject.ToString() + "<BR>";
+                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             if (strAttachment.Length > 0)
@@ -926,31 +934,31 @@ namespace NorreRen
                                             try
                                             {
                                                 if (oMessage1.From.ToString().Length > 0)
-                                                    strData = strData + "From: " + oMessage1.From.ToString() + "<BR>";
+                                                    strData = strData + "From: " + System.Net.WebUtility.HtmlEncode(oMessage1.From.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.To.ToString().Length > 0)
-                                                    strData = strData + "To: " + oMessage1.To.ToString() + "<BR>";
+                                                    strData = strData + "To: " + System.Net.WebUtility.HtmlEncode(oMessage1.To.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.CC.Count > 0)
-                                                    strData = strData + "CC: " + oMessage1.CC.ToString() + "<BR>";
+                                                    strData = strData + "CC: " + System.Net.WebUtility.HtmlEncode(oMessage1.CC.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.Bcc.Count > 0)
-                                                    strData = strData + "Bcc: " + oMessage1.Bcc.ToString() + "<BR>";
+                                                    strData = strData + "Bcc: " + System.Net.WebUtility.HtmlEncode(oMessage1.Bcc.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.Subject.ToString().Length > 0)
-                                                    strData = strData + "Subject: " + oMessage1.Subject.ToString() + "<BR>";
+                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             if (strAttachment.Length > 0)
@@ -1048,31 +1056,31 @@ namespace NorreRen
                                             try
                                             {
                                                 if (oMessage1.From.ToString().Length > 0)
-                                                    strData = strData + "From: " + oMessage1.From.ToString() + "<BR>";
+                                                    strData = strData + "From: " + System.Net.WebUtility.HtmlEncode(oMessage1.From.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.To.ToString().Length > 0)
-                                                    strData = strData + "To: " + oMessage1.To.ToString() + "<BR>";
+                                                    strData = strData + "To: " + System.Net.WebUtility.HtmlEncode(oMessage1.To.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.CC.Count > 0)
-                                                    strData = strData + "CC: " + oMessage1.CC.ToString() + "<BR>";
+                                                    strData = strData + "CC: " + System.Net.WebUtility.HtmlEncode(oMessage1.CC.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.Bcc.Count > 0)
-                                                    strData = strData + "Bcc: " + oMessage1.Bcc.ToString() + "<BR>";
+                                                    strData = strData + "Bcc: " + System.Net.WebUtility.HtmlEncode(oMessage1.Bcc.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             try
                                             {
                                                 if (oMessage1.Subject.ToString().Length > 0)
-                                                    strData = strData + "Subject: " + oMessage1.Subject.ToString() + "<BR>";
+                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
                                             }
                                             catch { }
                                             if (strAttachment.Length > 0)
@@ -1230,7 +1238,7 @@ namespace NorreRen
                         strLastFolderName = string.Empty;
                         foreach (FolderInfo fi in folderInfo.GetSubFolders())
                         {
-                            FolderInfo finfo_sub = folderInfo.GetSubFolder(fi.DisplayName);
+                            FolderInfo finfo_sub = fi;
                             ReadFolderStructure(iSavingType, finfo_sub, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder);
                         }
                     }
@@ -1238,7 +1246,7 @@ namespace NorreRen
                     {
                         foreach (FolderInfo fi in folderInfo.GetSubFolders())
                         {
-                            FolderInfo finfo_sub = folderInfo.GetSubFolder(fi.DisplayName);
+                            FolderInfo finfo_sub = fi;
                             ReadFolderStructure(iSavingType, finfo_sub, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder);
                         }
                     }
@@ -1246,7 +1254,11 @@ namespace NorreRen
                 else
                     strLastFolderName = string.Empty;
             }
-            catch { }
+            catch
+            {
+                // A folder that fails ends the run: its error passes to the worker, which reports it.
+                throw;
+            }
         }
 
         private static string GetAttachmentFileName(string strName)

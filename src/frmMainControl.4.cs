@@ -415,6 +415,7 @@ namespace NorreRen
             // BlkMigError run.
             System.Diagnostics.Process p = System.Diagnostics.Process.Start(SaveState.GetString(14345), strAttachLogDirectory);
             p.WaitForExit();
+            p.Dispose();
             BlkMigError();
             return;
         }
@@ -668,6 +669,7 @@ namespace NorreRen
                 System.Diagnostics.Process p = System.Diagnostics.Process.Start(SaveState.GetString(6472), strAttachLogDirectory);
 
                 p.WaitForExit();
+                p.Dispose();
                 bool isDeleted = BlkMigError();
             }
         }

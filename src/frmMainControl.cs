@@ -149,6 +149,7 @@ namespace NorreRen
             {
                 maj = maj + "-";
             }
+            gr.Dispose();
             this.Text = maj + this.Text.Trim();
         }
         #endregion
@@ -358,6 +359,7 @@ namespace NorreRen
             {
                 for (int v = 0; v < srcMboxFiles.Count; v++)
                 {
+                    PersonalStorage lPST1 = null;
                     try
                     {
                         // The stop flag is checked only between source files in this loop.
@@ -365,8 +367,6 @@ namespace NorreRen
                         {
                             break;
                         }
-
-                        PersonalStorage lPST1 = null;
 
                         string strtempFileName = string.Empty;
                         int stripath = srcMboxFiles[v].ToString().LastIndexOf("\\");
@@ -400,6 +400,8 @@ namespace NorreRen
                     }
                     catch (Exception ex)
                     {
+                        if (lPST1 != null)
+                            lPST1.Dispose();
                         MessageBox.Show(ex.Message);
                         SetControlsProperty();
                         return;
@@ -464,15 +466,17 @@ namespace NorreRen
                 }
 
 
+                // Each source that fails is named in the closing message.
+                string strFailedSources = string.Empty;
                 for (int v = 0; v < srcMboxFiles.Count; v++)
                 {
+                    PersonalStorage lPST1 = null;
                     try
                     {
                         if (GlobalChkStop)
                         {
                             break;
                         }
-                        PersonalStorage lPST1 = null;
 
                         string strtempFileName = string.Empty;
                         int stripath = srcMboxFiles[v].ToString().LastIndexOf("\\");
@@ -530,7 +534,8 @@ namespace NorreRen
                         {
                             // If adding the folder fails, for example when two sources share a
                             // file name, retry once with the source index appended. A second
-                            // failure falls to the per-file catch and skips this source.
+                            // failure falls to the per-file catch, which skips this source and
+                            // names it in the closing message.
                             try { PSTWriterfolder = GlobalPST.RootFolder.AddSubFolder(strtempFileName); }
                             catch { strtempFileName = strtempFileName + "_" + v.ToString(); PSTWriterfolder = GlobalPST.RootFolder.AddSubFolder(strtempFileName); }
                         }
@@ -540,7 +545,12 @@ namespace NorreRen
                         ReadFolderStructure(0, lPST1.RootFolder, lPST1, PSTWriterfolder, "", srcMboxFiles[v].ToString(),"", null);
                         lPST1.Dispose();
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        if (lPST1 != null)
+                            lPST1.Dispose();
+                        strFailedSources += "\r\n" + srcMboxFiles[v].ToString() + ": " + ex.Message;
+                    }
 
                 }
 
@@ -554,18 +564,22 @@ namespace NorreRen
                 {
                     message = "Processing Interrupted.\r\n\r\n";
                 }
+                else if (strFailedSources.Length > 0)
+                {
+                    message = "These sources could not be converted:" + strFailedSources + "\r\n\r\nThe others were saved to:\r\n\r\n";
+                }
                 else
                 {
                     message = "Process completed successfully and saved to:\r\n\r\n";
                 }
                 string processingOutput = txtPST.Text.Trim();
 
-                // Only the reported text changes here: the last four characters are replaced, so
-                // "C:\out\all.pst" is shown as "C:\out\all.mbox".
-                if (ChkbxAppend.Checked || chkbxCreateSingleMergeFile.Checked)
+                // Only the reported text changes here: in append mode each source has its own
+                // numbered file, so "C:\out\all.pst" is shown as "C:\out\all_*.pst".
+                if (ChkbxAppend.Checked)
                 {
                     processingOutput = processingOutput.Substring(0, processingOutput.Length - 4);
-                    processingOutput += ".mbox";
+                    processingOutput += "_*.pst";
                 }
 
 

@@ -33,9 +33,14 @@ namespace NorreRen
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 						
-						ReadFolderStructure(2, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-						
-						pst.Dispose();
+						try
+						{
+							ReadFolderStructure(2, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						}
+						finally
+						{
+							pst.Dispose();
+						}
 						
 						i++;					   
 					}
@@ -75,6 +80,7 @@ namespace NorreRen
 			catch(Exception e)
 			{
 				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				SetControlsProperty();
 			}
 		}
 		private void OStTOMBOX()
@@ -102,9 +108,14 @@ namespace NorreRen
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 
-						ReadFolderStructure(10, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-						
-						pst.Dispose();				   
+						try
+						{
+							ReadFolderStructure(10, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						}
+						finally
+						{
+							pst.Dispose();
+						}
 					}
 
 					string strMessage;
@@ -141,6 +152,7 @@ namespace NorreRen
 			catch(Exception e)
 			{
 				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				SetControlsProperty();
 			}
 		}
 		private void OStToEPUB()
@@ -169,9 +181,14 @@ namespace NorreRen
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 						
-						ReadFolderStructure(5, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-						
-						pst.Dispose();					   
+						try
+						{
+							ReadFolderStructure(5, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						}
+						finally
+						{
+							pst.Dispose();
+						}
 					}
 
 					string strMessage;
@@ -208,6 +225,7 @@ namespace NorreRen
 			catch(Exception e)
 			{
 				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				SetControlsProperty();
 			}
 		}
 		private void OSTToMHT()
@@ -235,9 +253,14 @@ namespace NorreRen
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 						
-						ReadFolderStructure(6, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-						
-						pst.Dispose();					   
+						try
+						{
+							ReadFolderStructure(6, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						}
+						finally
+						{
+							pst.Dispose();
+						}
 					}
 
 					string strMessage;
@@ -274,6 +297,7 @@ namespace NorreRen
 			catch(Exception e)
 			{
 				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				SetControlsProperty();
 			}
 		}
 		private void OStToPDF()
@@ -287,7 +311,7 @@ namespace NorreRen
 				}
 				catch
 				{
-
+					throw;
 				}
 				
 				try
@@ -297,12 +321,13 @@ namespace NorreRen
 					{
 						string strInfo1 = "You need MS Word installed on your system to convert spreadsheets.";
 						System.Windows.Forms.DialogResult dlgResult = TopMostMessageBox.Show(strInfo1, strMessageBoxCaption);
+						SetControlsProperty();
                         return;
 					}
 				}
 				catch
 				{
-					
+					throw;
 				}
 
 
@@ -326,9 +351,14 @@ namespace NorreRen
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 						
-						ReadFolderStructure(7, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-						
-						pst.Dispose();							   
+						try
+						{
+							ReadFolderStructure(7, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						}
+						finally
+						{
+							pst.Dispose();
+						}
 					}
 					try
 					{
@@ -368,7 +398,13 @@ namespace NorreRen
 			}
 			catch(Exception e)
 			{
+				try
+				{
+					uo.CloseWord();
+				}
+				catch{}
 				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				SetControlsProperty();
 			}
 		}
 		private void OSTTODoc()
@@ -382,7 +418,7 @@ namespace NorreRen
 				}
 				catch
 				{
-
+					throw;
 				}
 				
 				try
@@ -392,12 +428,13 @@ namespace NorreRen
 					{
 						string strInfo1 = "You need MS Word installed on your system to convert spreadsheets.";
 						System.Windows.Forms.DialogResult dlgResult = TopMostMessageBox.Show(strInfo1, strMessageBoxCaption);
+						SetControlsProperty();
                         return;
 					}
 				}
 				catch
 				{
-					
+					throw;
 				}
 
 
@@ -421,9 +458,14 @@ namespace NorreRen
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 						
-						ReadFolderStructure(8, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-						
-						pst.Dispose();							   
+						try
+						{
+							ReadFolderStructure(8, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						}
+						finally
+						{
+							pst.Dispose();
+						}
 					}
 					try
 					{
@@ -463,7 +505,13 @@ namespace NorreRen
 			}
 			catch(Exception e)
 			{
+				try
+				{
+					uo.CloseWord();
+				}
+				catch{}
 				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				SetControlsProperty();
 			}
 		}
 
@@ -491,9 +539,14 @@ namespace NorreRen
 				Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 				pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 						
-				ReadFolderStructure(1, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-						
-				pst.Dispose();							   
+				try
+				{
+					ReadFolderStructure(1, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+				}
+				finally
+				{
+					pst.Dispose();
+				}
 			}
 
 			string strMessage;
@@ -529,6 +582,7 @@ namespace NorreRen
 		catch(Exception e)
 		{
 			System.Windows.Forms.MessageBox.Show(e.Message);
+			SetControlsProperty();
 		}
 
 	}
@@ -559,9 +613,14 @@ namespace NorreRen
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 							
-						ReadFolderStructure(3, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-							
-						pst.Dispose();							   
+						try
+						{
+							ReadFolderStructure(3, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						}
+						finally
+						{
+							pst.Dispose();
+						}
 					}
 
 					string strMessage;
@@ -598,6 +657,7 @@ namespace NorreRen
 			catch(Exception e)
 			{
 				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				SetControlsProperty();
 			}
 		}
 		private void OSTTotgz()
@@ -625,9 +685,14 @@ namespace NorreRen
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 						
-						ReadFolderStructure(9, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-						
-						pst.Dispose();
+						try
+						{
+							ReadFolderStructure(9, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						}
+						finally
+						{
+							pst.Dispose();
+						}
 
 						try
 						{
@@ -670,7 +735,7 @@ namespace NorreRen
 						LogStatus(-2);
 						Directory.Delete(outputdir,true);
 						}
-						catch{}
+						catch{ throw; }
 					}
 
 					string strMessage;
@@ -706,6 +771,7 @@ namespace NorreRen
 			catch(Exception e)
 			{
 				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				SetControlsProperty();
 			}
 		}
 
@@ -734,9 +800,14 @@ namespace NorreRen
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
 						pst=Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 						
-						ReadFolderStructure(4, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
-						
-						pst.Dispose();				   
+						try
+						{
+							ReadFolderStructure(4, pst.RootFolder,pst,null,outputdir, srcMboxFiles[i].ToString(),"",null);
+						}
+						finally
+						{
+							pst.Dispose();
+						}
 					}
 
 					string strMessage;
@@ -772,6 +843,7 @@ namespace NorreRen
 			catch(Exception e)
 			{
 				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				SetControlsProperty();
 			}
 
 		}

@@ -46,10 +46,17 @@ namespace NorreRen.Tests
         }
 
         [Fact]
-        public void TgzKeepsDatedEmlAndOneCalendarFileOfBothEvents()
+        public void TgzKeepsDatedEmlAndOneCalendarFileOfBothEventsAndReportsTheRefusedArchiver()
         {
             string dir = Session.Temp();
-            string dest = Session.Convert(13, dir, Store(dir));
+            string dest;
+            using (Session s = new Session(false, Store(dir)))
+            {
+                dest = s.Choose(13, dir);
+                s.Run();
+                Assert.Equal("Unlock failed!", s.LastMessage);
+                Assert.True(s.Ready);
+            }
             string eml = Directory.GetFiles(dest, "Report one*.eml", SearchOption.AllDirectories).Single();
             Assert.Equal(new DateTimeOffset(2024, 3, 5, 9, 7, 0, TimeSpan.Zero), new DateTimeOffset(File.GetLastWriteTime(eml)));
             string ics = Directory.GetFiles(dest, "*.ics", SearchOption.AllDirectories).Single();

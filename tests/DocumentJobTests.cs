@@ -30,6 +30,7 @@ namespace NorreRen.Tests
         public void PdfHoldsTheHeaderAndBodyAndEmbedsTheAttachment()
         {
             string dest = Session.Convert(5);
+            Assert.DoesNotContain(dest, Output("ls", "-l /proc/" + Process.GetCurrentProcess().Id + "/fd"));
             string plain = Output("pdftotext", "\"" + Single(dest, "Report one*.pdf") + "\" -");
             Assert.Contains("Subject: Report one", plain);
             Assert.Contains("the report is ready.", plain);
@@ -77,6 +78,7 @@ namespace NorreRen.Tests
                     string dest = s.Choose(10, dir);
                     s.Run();
                     Assert.Equal("You need MS Word installed on your system to convert spreadsheets.", s.LastMessage);
+                    Assert.True(s.Ready);
                     Assert.Empty(Directory.GetFiles(dest, "*", SearchOption.AllDirectories));
                 }
             }

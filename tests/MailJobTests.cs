@@ -117,6 +117,41 @@ namespace NorreRen.Tests
         }
 
         [Fact]
+        public void PstNamesASourceThatFailsToOpenAndKeepsTheOthers()
+        {
+            string dir = Session.Temp();
+            string a = Session.MailStore(dir), b = Session.MailStore(dir, "b.pst");
+            string pst;
+            using (Session s = new Session(false, a, b))
+            {
+                pst = s.Choose(1, dir);
+                File.WriteAllText(b, "not a store");
+                s.Run();
+                Assert.StartsWith("These sources could not be converted:\r\n" + s.Form.srcMboxFiles[1] + ": ", s.LastMessage);
+            }
+            using (PersonalStorage store = PersonalStorage.FromFile(pst))
+                Assert.Equal(2, store.RootFolder.GetSubFolder("a").GetSubFolder("Sub-folder").GetSubFolder("Inbox").ContentCount);
+        }
+
+        [Fact]
+        public void FolderThatCannotBeWrittenIsReportedAndTheStoreReleased()
+        {
+            string dir = Session.Temp();
+            string store = Session.MailStore(dir);
+            using (Session s = new Session(false, store))
+            {
+                string dest = s.Choose(3, dir);
+                Directory.CreateDirectory(Path.Combine(dest, "a.pst"));
+                File.WriteAllText(Path.Combine(dest, "a.pst", "Sub-folder"), "in the way");
+                s.Run();
+                Assert.Contains("Sub-folder", s.LastMessage);
+                Assert.DoesNotContain("Successfully", s.LastMessage);
+                Assert.True(s.Ready);
+                Session.Released(store);
+            }
+        }
+
+        [Fact]
         public void StopAnsweredYesEndsTheRunBetweenItems()
         {
             string dir = Session.Temp();

@@ -56,6 +56,25 @@ namespace NorreRen.Tests
         }
 
         [Fact]
+        public void FolderThatCannotBeCreatedIsReportedAndTheStoreReleased()
+        {
+            string dir = Session.Temp(), mailbox = Session.Temp();
+            Address(mailbox);
+            Directory.CreateDirectory(Path.Combine(mailbox, "Backup", "a"));
+            File.WriteAllText(Path.Combine(mailbox, "Backup", "a", "Sub-folder"), "in the way");
+            string store = Session.MailStore(dir);
+            using (Session s = new Session(false, store))
+            {
+                SignIn(s, "Backup");
+                s.Wait();
+                Assert.Contains("Sub-folder", s.LastMessage);
+                Assert.DoesNotContain("successfully", s.LastMessage);
+                Assert.True(s.Ready);
+                Session.Released(store);
+            }
+        }
+
+        [Fact]
         public void FailedSignInReportsAndLeavesTheWindowReady()
         {
             Address("https://outlook.office365.com/ews/exchange.asmx");

@@ -155,6 +155,15 @@ namespace NorreRen.Tests
 
         public string LastMessage { get { lock (Messages) return Messages.LastOrDefault(); } }
 
+        /// <summary>Whether the window is back from a run: the run's label reset and Convert on.</summary>
+        public bool Ready { get { return Ui(() => Get<Label>("lbllicense").Text == "#1887" && Get<Button>("cmdConvert").Enabled); } }
+
+        /// <summary>Fails if this process still holds the file open.</summary>
+        public static void Released(string path)
+        {
+            File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
         private void AnswerDialogs()
         {
             while (!done)
