@@ -1256,7 +1256,7 @@ namespace NorreRen
             }
             catch
             {
-                // A folder that fails ends the run: its error passes to the worker, which reports it.
+                // A folder that fails passes its error to the worker, which reports it.
                 throw;
             }
         }
