@@ -589,25 +589,25 @@ namespace NorreRen
                             }
                             // Types 3 and 4 share one worker, and so do types 7 and 8.
                             else if (GlobalDestFormatIndex == 3 || GlobalDestFormatIndex == 4)
-                                thStar = new Thread(OStToPST);
+                                thStar = new Thread(OstToEml);
                             else if (GlobalDestFormatIndex == 2)
-                                thStar = new Thread(OstToTifF);
+                                thStar = new Thread(OstToMsg);
                             else if (GlobalDestFormatIndex == 5)
-                                thStar = new Thread(OStToEPUB);
+                                thStar = new Thread(OstToPdf);
                             else if (GlobalDestFormatIndex == 6)
-                                thStar = new Thread(OStTOMSG);
+                                thStar = new Thread(OstToMbox);
                             else if (GlobalDestFormatIndex == 7 || GlobalDestFormatIndex == 8)
-                                thStar = new Thread(OStToCSV);
+                                thStar = new Thread(OstToHtml);
                             else if (GlobalDestFormatIndex == 9)
-                                thStar = new Thread(OSTToMHT);
+                                thStar = new Thread(OstToXps);
                             else if (GlobalDestFormatIndex == 10)
-                                thStar = new Thread(OStToPDF);
+                                thStar = new Thread(OstToDoc);
                             else if (GlobalDestFormatIndex == 11)
-                                thStar = new Thread(OSTTODoc);
+                                thStar = new Thread(OstToRtf);
                             else if (GlobalDestFormatIndex == 12)
-                                thStar = new Thread(OStTOMBOX);
+                                thStar = new Thread(OstToVCard);
                             else if (GlobalDestFormatIndex == 13)
-                                thStar = new Thread(OSTTotgz);
+                                thStar = new Thread(OstToTgz);
 
                             // Set the sub thread.
                             if (thStar != null)

@@ -6,7 +6,7 @@ namespace NorreRen
 
 	public partial class frmMainControl : System.Windows.Forms.Form
 	{
-		private void OStToPST()
+		private void OstToEml()
 		{
 			try
 			{
@@ -83,7 +83,7 @@ namespace NorreRen
 				SetControlsProperty();
 			}
 		}
-		private void OStTOMBOX()
+		private void OstToVCard()
 		{
 			try
 			{
@@ -155,7 +155,7 @@ namespace NorreRen
 				SetControlsProperty();
 			}
 		}
-		private void OStToEPUB()
+		private void OstToPdf()
 		{
 			try
 			{
@@ -228,7 +228,7 @@ namespace NorreRen
 				SetControlsProperty();
 			}
 		}
-		private void OSTToMHT()
+		private void OstToXps()
 		{
 			try
 			{
@@ -300,7 +300,7 @@ namespace NorreRen
 				SetControlsProperty();
 			}
 		}
-		private void OStToPDF()
+		private void OstToDoc()
 		{
 			try
 			{
@@ -407,7 +407,7 @@ namespace NorreRen
 				SetControlsProperty();
 			}
 		}
-		private void OSTTODoc()
+		private void OstToRtf()
 		{
 			try
 			{
@@ -515,7 +515,7 @@ namespace NorreRen
 			}
 		}
 
-	private void OstToTifF()
+	private void OstToMsg()
 	{
 		try
 		{
@@ -587,7 +587,7 @@ namespace NorreRen
 
 	}
 
-		private void OStToCSV()
+		private void OstToHtml()
 		{
 			try
 			{
@@ -660,7 +660,7 @@ namespace NorreRen
 				SetControlsProperty();
 			}
 		}
-		private void OSTTotgz()
+		private void OstToTgz()
 		{
 			try
 			{
@@ -775,7 +775,7 @@ namespace NorreRen
 			}
 		}
 
-		private void OStTOMSG()
+		private void OstToMbox()
 		{
 			try
 			{
