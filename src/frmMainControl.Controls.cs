@@ -69,7 +69,7 @@ namespace NorreRen
             this.cbNameConventionFormat = Place(new ComboBox(), 170, 40, 300);
             this.cbNameConventionFormat.DropDownStyle = ComboBoxStyle.DropDownList;
             this.cbNameConventionFormat.Items.AddRange(new object[] { "Subject_Day_Month_Year", "From_Subject_Year_Month_Day", "From_Subject_Day_Month_Year", "Day_Month_Year_From_Subject", "Year_Month_Day_Hour_Minute_Second_From_Subject", "Year_Month_Day_HourMinute", "From_Year_Month_Day_HourMinute", "Month_Day_Year_Subject_From", "Year_Month_Day_From_Subject", "Number" });
-            this.cbNameConventionFormat.SelectedIndexChanged += new EventHandler(this.CbOstFilesSelectedIndexChanged);
+            this.cbNameConventionFormat.SelectedIndexChanged += new EventHandler(this.CbNameConventionFormatSelectedIndexChanged);
             this.lblFileFormat = Place(new Label(), 480, 40, 60, "Format");
             this.cmbPSTFormats = Place(new ComboBox(), 540, 40, 90);
             this.cmbPSTFormats.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -84,19 +84,19 @@ namespace NorreRen
             this.btnBrowse = Place(new Button(), 500, 110, 80, "Browse...");
             this.btnBrowse.Click += new EventHandler(this.BtnBrowseClick);
             this.cmdConvert = Place(new Button(), 10, 145, 90, "Convert");
-            this.cmdConvert.Click += new EventHandler(this.btnabortClick);
+            this.cmdConvert.Click += new EventHandler(this.cmdConvertClick);
             this.cmdStop = Place(new Button(), 110, 145, 90, "Stop");
-            this.cmdStop.Click += new EventHandler(this.btnOpenClick);
+            this.cmdStop.Click += new EventHandler(this.cmdStopClick);
             this.pictureBox1 = Place(new PictureBox(), 210, 145, 32);
             this.pictureBox1.Height = this.cmdStop.Height;
             this.pictureBox1.BorderStyle = BorderStyle.FixedSingle;
-            this.pictureBox1.Click += new EventHandler(this.btnabortClick);
+            this.pictureBox1.Click += new EventHandler(this.cmdConvertClick);
             this.btnPstConvert = Place(new Button(), 250, 145, 90, "Upload");
-            this.btnPstConvert.Click += new EventHandler(this.btnabortClick);
+            this.btnPstConvert.Click += new EventHandler(this.cmdConvertClick);
             this.btnPstAbort = Place(new Button(), 350, 145, 90, "Abort");
-            this.btnPstAbort.Click += new EventHandler(this.btnOpenClick);
+            this.btnPstAbort.Click += new EventHandler(this.cmdStopClick);
             this.btnOpen = Place(new Button(), 450, 145, 90, "Stop");
-            this.btnOpen.Click += new EventHandler(this.btnOpenClick);
+            this.btnOpen.Click += new EventHandler(this.cmdStopClick);
             this.btnOpenContentMapper = Place(new Button(), 550, 145, 80, "Mapper");
             this.ChkbxAppend = Place(new CheckBox(), 10, 180, 150, "One PST a source");
             this.chkbxCreateSingleMergeFile = Place(new CheckBox(), 170, 180, 150, "Merge into one file");
@@ -120,7 +120,7 @@ namespace NorreRen
             this.btnHelp = Place(new Button(), 440, 380, 90, "Help");
             this.btnHelp.Click += new EventHandler(this.btnhelpClick);
             this.btnLog = Place(new Button(), 540, 380, 90, "Log");
-            this.btnLog.Click += new EventHandler(this.blnBtnLogClick);
+            this.btnLog.Click += new EventHandler(this.btnLogClick);
             this.Load += new EventHandler(this.frmMainControl_Load);
         }
 

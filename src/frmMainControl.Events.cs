@@ -409,7 +409,7 @@ namespace NorreRen
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void blnBtnLogClick(object sender, EventArgs e)
+        void btnLogClick(object sender, EventArgs e)
         {
             // WaitForExit blocks the UI thread until the started program closes. Only then does
             // BlkMigError run.
@@ -427,7 +427,7 @@ namespace NorreRen
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Widget1MainFormFormClosing(object sender, FormClosingEventArgs e)
+        private void frmMainControl_FormClosing(object sender, FormClosingEventArgs e)
         {
             string strMessageBoxText = SaveState.GetString(14366);
 
@@ -529,8 +529,8 @@ namespace NorreRen
         }
         #endregion
 
-        #region *** EXIT BUTTON CLICK EVENT ***
-        private void btnabortClick(object sender, EventArgs e)
+        #region *** CONVERT BUTTON CLICK EVENT ***
+        private void cmdConvertClick(object sender, EventArgs e)
         {
 
             try
@@ -675,10 +675,10 @@ namespace NorreRen
         }
         #endregion
 
-        #region *** BLK EXPORT OPEN BUTTON CLICK ***
-        private void btnOpenClick(object sender, EventArgs e)
+        #region *** STOP BUTTON CLICK ***
+        private void cmdStopClick(object sender, EventArgs e)
         {
-            // This runs the same abort prompt as btnabortClick. It does nothing when no run is
+            // This runs the same abort prompt as cmdConvertClick. It does nothing when no run is
             // active.
             if (this.lbllicense.Text == SaveState.GetString(2632))
             {
@@ -703,8 +703,8 @@ namespace NorreRen
         #endregion
 
         #region *** SELECTED INDEX CHANGE BUTTON ***
-        // This event handles the selection changed event of the source type Combobox.
-        void CbOstFilesSelectedIndexChanged(object sender, EventArgs e)
+        // This event handles the selection changed event of the file-naming Combobox.
+        void CbNameConventionFormatSelectedIndexChanged(object sender, EventArgs e)
         {
             // Set Combobox index to a class variable which stores it's value.
             GlobalDateFormatIndex = cbNameConventionFormat.SelectedIndex;

@@ -119,7 +119,7 @@ namespace NorreRen
             //
             InitializeComponent();
 
-           this.FormClosing += new FormClosingEventHandler(Widget1MainFormFormClosing);
+           this.FormClosing += new FormClosingEventHandler(frmMainControl_FormClosing);
         }
 
         public IEWSClient Client
