@@ -28,9 +28,9 @@ namespace NorreRen
         private int intSelectedDeviceIndex;
         private int page_no;
         private string strMainProgress;
-        private int cb6395ed21e34bfa35f7f0536dcbbf13c;
-        private bool c9b5ad9aba836a24356ce260f8bfb9738;
-        private int c74ebe8870499f678205f17d2845c45bd;
+        private int intPstSizeLimitIndex;
+        private bool blPstSplit;
+        private int intPstSplitCount;
 
         private Label lblApprxPST;
         private ProgressBar pbTest;

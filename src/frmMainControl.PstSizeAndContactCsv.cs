@@ -27,15 +27,15 @@ namespace NorreRen
                 // than 0, 1 or 2 keeps this 2 GB default.
                 long pstSizeMaxCurrent = 2147483648; /* 2G */
 
-                if (cb6395ed21e34bfa35f7f0536dcbbf13c == 0)
+                if (intPstSizeLimitIndex == 0)
                 {
                     pstSizeMaxCurrent = 2147483648; /* 2G */
                 }
-                else if (cb6395ed21e34bfa35f7f0536dcbbf13c == 1)
+                else if (intPstSizeLimitIndex == 1)
                 {
                     pstSizeMaxCurrent = 5368709120; /* 5G */
                 }
-                else if (cb6395ed21e34bfa35f7f0536dcbbf13c == 2)
+                else if (intPstSizeLimitIndex == 2)
                 {
                     pstSizeMaxCurrent = 10737418240; /* 10G */
                 }
@@ -45,10 +45,10 @@ namespace NorreRen
                 // since the previous check.
                 if (pstSizeCheck > pstSizeMaxCurrent)
                 {
-                    c9b5ad9aba836a24356ce260f8bfb9738 = true;
+                    blPstSplit = true;
                     // Incremented before the name is built, so each new file carries a number one
                     // higher than the one before.
-                    c74ebe8870499f678205f17d2845c45bd++;
+                    intPstSplitCount++;
 
                     // The open storage is disposed before its replacement is created. The field is
                     // reassigned only after the new file exists.
@@ -61,14 +61,14 @@ namespace NorreRen
                     // comes from a different field than the path of the file just closed, so
                     // suffixes never stack up across rollovers.
                     newFilePath = newFilePath.Remove(newFilePath.Length - 4, 4);
-                    newFilePath = newFilePath + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7121) + c74ebe8870499f678205f17d2845c45bd.ToString() + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7626);
+                    newFilePath = newFilePath + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7121) + intPstSplitCount.ToString() + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7626);
                     // The size check reads this field, so later calls measure the new file.
                     GlobalPSTfileName = newFilePath;
 
                     GlobalPST = PersonalStorage.Create(newFilePath, FileFormatVersion.Unicode);
 
                     // The store display name carries the same counter as the file name.
-                    string displayName = GlobalMBoxSelectedFolderName + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7121) + c74ebe8870499f678205f17d2845c45bd.ToString();
+                    string displayName = GlobalMBoxSelectedFolderName + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7121) + intPstSplitCount.ToString();
                     GlobalPST.Store.ChangeDisplayName(displayName);
 
                     string newFolderName = string.Empty;
