@@ -184,7 +184,7 @@ namespace NorreRen
         /// </summary>
         private string GetvCardProperties(MapiContact mapiContact)
         {
-            string strCard = compoGlobalVar.c_StrBeginTag + Environment.NewLine + compoGlobalVar.c_VCardTag;
+            string strCard = compoGlobalVar.c_StrBeginTag + Environment.NewLine + compoGlobalVar.c_StrVersionTag;
             MapiContactNamePropertySet name = mapiContact.NameInfo;
             strCard += Environment.NewLine + "N:" + name.Surname + ";" + name.GivenName + ";" + name.MiddleName + ";" + name.DisplayNamePrefix + ";" + name.Generation;
             strCard += Environment.NewLine + "FN:" + (name.GivenName + " " + name.MiddleName + " " + name.Surname).Replace("  ", " ").Trim();
@@ -202,7 +202,7 @@ namespace NorreRen
             strCard += Environment.NewLine + "NOTE:" + mapiContact.PersonalInfo.Notes;
             strCard += Environment.NewLine + "X-SPOUSE:" + mapiContact.PersonalInfo.SpouseName;
             strCard += Environment.NewLine + "CLASS:" + (mapiContact.OtherFields.Private ? "PRIVATE" : "PUBLIC");
-            return strCard + Environment.NewLine + compoGlobalVar.c_StrVersionTag;
+            return strCard + Environment.NewLine + compoGlobalVar.c_StrEndTag;
         }
     }
 
@@ -213,17 +213,16 @@ namespace NorreRen
     {
         public const string c_ContactClass = "IPF.Contact";
         public const string c_AppointmentClass = "IPF.Appointment";
-        // Twelve characters: the code skips this many past the marker.
         public const string c_struTreeSplit = @"IPM_SUBTREE\";
-        public const string c_StrCalenderFileName = @"\Calendar";
-        public const string c_StrCalenderFile = "Calendar";
-        public const string c_StrConatctFileName = "Contacts";
+        public const string c_StrCalendarFolderName = @"\Calendar";
+        public const string c_StrCalendarFileName = "Calendar";
+        public const string c_StrContactFileName = "Contacts";
         public const string c_StrvCardExt = ".vcf";
         // The three header lines open and close a card, so the header written once at the top of a
         // contacts file is an empty card and every contact that follows stands as a card of its own.
         public const string c_StrBeginTag = "BEGIN:VCARD";
-        public const string c_VCardTag = "VERSION:3.0";
-        public const string c_StrVersionTag = "END:VCARD";
+        public const string c_StrVersionTag = "VERSION:3.0";
+        public const string c_StrEndTag = "END:VCARD";
     }
 
     /// <summary>

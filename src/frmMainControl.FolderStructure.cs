@@ -91,7 +91,7 @@ namespace NorreRen
                                 string strCurrentFolder2 = string.Empty;
                                 int i2 = strCurrentFolder.LastIndexOf(compoGlobalVar.c_struTreeSplit);
                                 if (i2 != -1)
-                                    strCurrentFolder2 = strCurrentFolder.Substring(i2 + 12);
+                                    strCurrentFolder2 = strCurrentFolder.Substring(i2 + compoGlobalVar.c_struTreeSplit.Length);
                                 else
                                     strCurrentFolder2 = strCurrentFolder;
                                 string struFolderPath = strCurrentFolder2;
@@ -171,7 +171,7 @@ namespace NorreRen
                             string strCurrentFolder2 = string.Empty;
                             int i2 = strCurrentFolder.LastIndexOf(compoGlobalVar.c_struTreeSplit);
                             if (i2 != -1)
-                                strCurrentFolder2 = strCurrentFolder.Substring(i2 + 12);
+                                strCurrentFolder2 = strCurrentFolder.Substring(i2 + compoGlobalVar.c_struTreeSplit.Length);
                             else
                                 strCurrentFolder2 = strCurrentFolder;
                             if (folderInfo.ContainerClass.IndexOf(compoGlobalVar.c_ContactClass, 0) != 0)
@@ -211,7 +211,7 @@ namespace NorreRen
                                     strFolderPath = folderPath;
                                     strFolderPath = strFolderPath.Replace(strCurrentFolder, "");
                                     strFolderPath = strFolderPath.Remove(strFolderPath.Length - 1, 1);
-                                    strFolderPath += compoGlobalVar.c_StrCalenderFileName;
+                                    strFolderPath += compoGlobalVar.c_StrCalendarFolderName;
                                     if (Directory.Exists(strFolderPath))
                                     {
                                         string strBaseFolderPath = strFolderPath;
@@ -1129,7 +1129,7 @@ namespace NorreRen
                                             try
                                             {
                                                 strNewFilePath = strFolderPath + @"\" + "calendar_" + nExtract.ToString() + ".ics";
-                                                string strCalendarFile = strFolderPath + @"\" + compoGlobalVar.c_StrCalenderFile + ".ics";
+                                                string strCalendarFile = strFolderPath + @"\" + compoGlobalVar.c_StrCalendarFileName + ".ics";
                                                 MapiCalendar calendarmsg = (MapiCalendar)msgmessage.ToMapiMessageItem();
                                                 if (calendarmsg != null)
                                                 {
@@ -1179,10 +1179,10 @@ namespace NorreRen
                                         {
                                             MapiContact contactmsg = (MapiContact)msgmessage.ToMapiMessageItem();
                                             string strFilePath = string.Empty;
-                                            strFilePath = folderPath + @"\" + compoGlobalVar.c_StrConatctFileName + @compoGlobalVar.c_StrvCardExt;
+                                            strFilePath = folderPath + @"\" + compoGlobalVar.c_StrContactFileName + compoGlobalVar.c_StrvCardExt;
                                             if (File.Exists(strFilePath) == false)
                                             {
-                                                string strHeader = compoGlobalVar.c_StrBeginTag + Environment.NewLine + compoGlobalVar.c_VCardTag + Environment.NewLine + compoGlobalVar.c_StrVersionTag;
+                                                string strHeader = compoGlobalVar.c_StrBeginTag + Environment.NewLine + compoGlobalVar.c_StrVersionTag + Environment.NewLine + compoGlobalVar.c_StrEndTag;
                                                 File.WriteAllText(strFilePath, strHeader);
                                             }
                                             string strContactData = string.Empty;
