@@ -134,23 +134,23 @@ namespace NorreRen
         /// Pads the title with leading dashes so it sits roughly centred. On a 600 px form with 200
         /// px of title text and 5 px dashes, the gap is 200 px and the title gets 40 dashes.
         /// </summary>
-        void AutoLightAdd()
+        void CenterTitle()
         {
             Graphics gr = this.CreateGraphics();
             // Integer division runs before the conversion to float, so an odd width loses half a
             // pixel.
-            float years = this.Width / 2;
-            SizeF sixeff = gr.MeasureString(this.Text.Trim(), this.Font);
-            double yang = years - (sixeff.Width / 2);
-            sixeff = gr.MeasureString("-", this.Font);
-            double shrp = sixeff.Width;
-            string maj = "-";
-            for (double cis = 0; cis + shrp < yang; cis = cis + shrp)
+            float halfWidth = this.Width / 2;
+            SizeF textSize = gr.MeasureString(this.Text.Trim(), this.Font);
+            double gap = halfWidth - (textSize.Width / 2);
+            textSize = gr.MeasureString("-", this.Font);
+            double dashWidth = textSize.Width;
+            string dashes = "-";
+            for (double x = 0; x + dashWidth < gap; x = x + dashWidth)
             {
-                maj = maj + "-";
+                dashes = dashes + "-";
             }
             gr.Dispose();
-            this.Text = maj + this.Text.Trim();
+            this.Text = dashes + this.Text.Trim();
         }
         #endregion
 
@@ -175,7 +175,7 @@ namespace NorreRen
 
         private void frmMainControl_Load(object sender, System.EventArgs e)
         {
-            bool blResult = this.PopulateControls();
+            this.PopulateControls();
             this.SetControlsProperty();
             this.CleanTemp();
         }
@@ -228,15 +228,14 @@ namespace NorreRen
             }
 
             cbNameConventionFormat.SelectedIndex = 0;
-            int stripath = 0;
             // srcMboxFiles must hold at least one path before the form loads, or this indexer
             // throws. A path with no backslash leaves lblMBox unchanged.
-            stripath = srcMboxFiles[0].ToString().LastIndexOf("\\");
-            if (stripath != -1)
+            int iLastBackslash = srcMboxFiles[0].ToString().LastIndexOf("\\");
+            if (iLastBackslash != -1)
             {
-                string backslash = srcMboxFiles[0].ToString().Substring(stripath + 1);
+                string strFileName = srcMboxFiles[0].ToString().Substring(iLastBackslash + 1);
 
-                lblMBox.Text = backslash;
+                lblMBox.Text = strFileName;
             }
             return true;
         }
@@ -359,7 +358,7 @@ namespace NorreRen
             {
                 for (int v = 0; v < srcMboxFiles.Count; v++)
                 {
-                    PersonalStorage lPST1 = null;
+                    PersonalStorage srcPST = null;
                     try
                     {
                         // The stop flag is checked only between source files in this loop.
@@ -369,10 +368,10 @@ namespace NorreRen
                         }
 
                         string strtempFileName = string.Empty;
-                        int stripath = srcMboxFiles[v].ToString().LastIndexOf("\\");
-                        if (stripath != -1)
+                        int iLastBackslash = srcMboxFiles[v].ToString().LastIndexOf("\\");
+                        if (iLastBackslash != -1)
                         {
-                            strtempFileName = srcMboxFiles[v].ToString().Substring(stripath + 1);
+                            strtempFileName = srcMboxFiles[v].ToString().Substring(iLastBackslash + 1);
                             GlobalMBoxSelectedFileName = strtempFileName;
                             // This strips a four-character extension such as ".pst" or ".ost". A
                             // name shorter than four characters throws. With no backslash in the
@@ -382,26 +381,24 @@ namespace NorreRen
 
                             // The new mailbox folder is named from the text in txtPST plus the
                             // source file name without its extension.
-                            string svRoot = txtPST.Text.ToString() + "\\" + strtempFileName;
+                            string svRoot = txtPST.Text + "\\" + strtempFileName;
                             GlobalMBoxSelectedFileName1 = svRoot;                      
 
                             // Client and GlobalSelecteMailBox must both be set before a run,
                             // because the mailbox folder is created under the mailbox root.
-                            IEWSClient client = Client;
-                            string rootPath = GlobalSelecteMailBox.RootUri;
-                            GlobalSelectedFolderInfo = client.CreateFolder(rootPath, svRoot);                   
+                            GlobalSelectedFolderInfo = Client.CreateFolder(GlobalSelecteMailBox.RootUri, svRoot);                   
 
                         GlobalSrcPSTfileName = srcMboxFiles[v].ToString();
-                        lPST1 = PersonalStorage.FromFile(srcMboxFiles[v].ToString());
+                        srcPST = PersonalStorage.FromFile(srcMboxFiles[v].ToString());
                         // The Exchange folder is the target here and no PST writer folder is
                         // passed. The PST path passes 0 and a writer folder instead.
-                        ReadFolderStructure(11, lPST1.RootFolder, lPST1, null, "", srcMboxFiles[v].ToString(),"", GlobalSelectedFolderInfo);
-                        lPST1.Dispose();
+                        ReadFolderStructure(11, srcPST.RootFolder, srcPST, null, "", srcMboxFiles[v].ToString(),"", GlobalSelectedFolderInfo);
+                        srcPST.Dispose();
                     }
                     catch (Exception ex)
                     {
-                        if (lPST1 != null)
-                            lPST1.Dispose();
+                        if (srcPST != null)
+                            srcPST.Dispose();
                         MessageBox.Show(ex.Message);
                         SetControlsProperty();
                         return;
@@ -470,7 +467,7 @@ namespace NorreRen
                 string strFailedSources = string.Empty;
                 for (int v = 0; v < srcMboxFiles.Count; v++)
                 {
-                    PersonalStorage lPST1 = null;
+                    PersonalStorage srcPST = null;
                     try
                     {
                         if (GlobalChkStop)
@@ -479,10 +476,10 @@ namespace NorreRen
                         }
 
                         string strtempFileName = string.Empty;
-                        int stripath = srcMboxFiles[v].ToString().LastIndexOf("\\");
-                        if (stripath != -1)
+                        int iLastBackslash = srcMboxFiles[v].ToString().LastIndexOf("\\");
+                        if (iLastBackslash != -1)
                         {
-                            strtempFileName = srcMboxFiles[v].ToString().Substring(stripath + 1);
+                            strtempFileName = srcMboxFiles[v].ToString().Substring(iLastBackslash + 1);
                             GlobalMBoxSelectedFileName = strtempFileName;
                             // This strips a four-character extension, so "inbox.ost" becomes
                             // "inbox". If there is no backslash, the name stays empty.
@@ -519,14 +516,14 @@ namespace NorreRen
 
                             // The store display name is the save dialog's file name plus the same
                             // suffix used in the file name.
-                            string name1 = ctlPSTSaveFile.FileName + "_" + strtempFileName;
+                            string strDisplayName = ctlPSTSaveFile.FileName + "_" + strtempFileName;
 
                             GlobalPSTfileName = destMBox;
                             GlobalPSTfileName1 = GlobalPSTfileName;
-                            GlobalMBoxSelectedFolderName = name1;
+                            GlobalMBoxSelectedFolderName = strDisplayName;
 
                             GlobalPST = PersonalStorage.Create(destMBox.Trim(), FileFormatVersion.Unicode);
-                            GlobalPST.Store.ChangeDisplayName(name1);
+                            GlobalPST.Store.ChangeDisplayName(strDisplayName);
 
                             PSTWriterfolder = GlobalPST.RootFolder;                            
                         }
@@ -541,14 +538,14 @@ namespace NorreRen
                         }
                         GlobalSrcPSTfileName = srcMboxFiles[v].ToString();
 
-                        lPST1 = PersonalStorage.FromFile(srcMboxFiles[v].ToString());
-                        ReadFolderStructure(0, lPST1.RootFolder, lPST1, PSTWriterfolder, "", srcMboxFiles[v].ToString(),"", null);
-                        lPST1.Dispose();
+                        srcPST = PersonalStorage.FromFile(srcMboxFiles[v].ToString());
+                        ReadFolderStructure(0, srcPST.RootFolder, srcPST, PSTWriterfolder, "", srcMboxFiles[v].ToString(),"", null);
+                        srcPST.Dispose();
                     }
                     catch (Exception ex)
                     {
-                        if (lPST1 != null)
-                            lPST1.Dispose();
+                        if (srcPST != null)
+                            srcPST.Dispose();
                         strFailedSources += "\r\n" + srcMboxFiles[v].ToString() + ": " + ex.Message;
                     }
 
@@ -587,15 +584,14 @@ namespace NorreRen
 
 
 
-                string wsFile = string.Empty;
-                // wsFile keeps the folder part with its trailing backslash, so "C:\out\all.pst"
-                // gives "C:\out\". It stays empty when there is no backslash, and then Explorer is
-                // not opened.
-                int PleaseLookHere = txtPST.Text.LastIndexOf("\\");
-                if (PleaseLookHere != -1)
+                string strOutputFolder = string.Empty;
+                // strOutputFolder keeps the folder part with its trailing backslash, so
+                // "C:\out\all.pst" gives "C:\out\". It stays empty when there is no backslash, and
+                // then Explorer is not opened.
+                int iFolderEnd = txtPST.Text.LastIndexOf("\\");
+                if (iFolderEnd != -1)
                 {
-                    wsFile = txtPST.Text.Substring(0);
-                    wsFile = wsFile.Remove(PleaseLookHere + 1);
+                    strOutputFolder = txtPST.Text.Remove(iFolderEnd + 1);
                 }
 
 
@@ -608,9 +604,9 @@ namespace NorreRen
                     TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 }
 
-                if (Directory.Exists(wsFile))
+                if (Directory.Exists(strOutputFolder))
                 {
-                    Process.Start("explorer", wsFile);
+                    Process.Start("explorer", strOutputFolder);
                 }
                 // Opening the output with its associated program is best effort, and any failure
                 // is ignored.
