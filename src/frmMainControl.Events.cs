@@ -332,7 +332,7 @@ namespace NorreRen
                 {
                     SetControlsPropertyCallBack sc = new SetControlsPropertyCallBack(SetControlsProperty);
                     // The delegate takes no parameters, so null is passed as the argument list.
-                    object o = this.Invoke(sc, null);
+                    this.Invoke(sc, null);
                 }
             }
             catch
@@ -487,7 +487,7 @@ namespace NorreRen
                 foldername = System.DateTime.Now.ToString(SaveState.GetString(14461));
                 string foldername1 = ctlPSTFolderBrowserDlg.SelectedPath;
                 foldername1 += SaveState.GetString(14494) + foldername;
-                System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(foldername1);                
+                System.IO.Directory.CreateDirectory(foldername1);                
 
                 txtPST.Text = foldername1;
                 strBrowseMode = SaveState.GetString(7104);
@@ -525,7 +525,7 @@ namespace NorreRen
         private void btnaboutClick(object sender, EventArgs e)
         {
             About formAbout = new About();
-            DialogResult dialogResult = formAbout.ShowDialog();
+            formAbout.ShowDialog();
         }
         #endregion
 
@@ -569,7 +569,7 @@ namespace NorreRen
                         string strMessageBoxText = SaveState.GetString(5997);
                         MessageBoxButtons messageBoxButtons = MessageBoxButtons.OK;
 
-                        DialogResult dialogResult = MessageBox.Show(strMessageBoxText, strMessageBoxCaption, messageBoxButtons, MessageBoxIcon.Warning);
+                        MessageBox.Show(strMessageBoxText, strMessageBoxCaption, messageBoxButtons, MessageBoxIcon.Warning);
                         return;
                     }
                     // Check wether the target file or folder
@@ -670,7 +670,7 @@ namespace NorreRen
 
                 p.WaitForExit();
                 p.Dispose();
-                bool isDeleted = BlkMigError();
+                BlkMigError();
             }
         }
         #endregion

@@ -226,7 +226,7 @@ namespace NorreRen
                                     }
                                     if (Directory.Exists(strFolderPath) == false)
                                     {
-                                        DirectoryInfo dir = System.IO.Directory.CreateDirectory(strFolderPath);
+                                        System.IO.Directory.CreateDirectory(strFolderPath);
                                     }
                                 }
                         }
@@ -235,7 +235,7 @@ namespace NorreRen
                         {
                             if (iSavingType != 10)
                             {
-                                DirectoryInfo dir = System.IO.Directory.CreateDirectory(folderPath);
+                                System.IO.Directory.CreateDirectory(folderPath);
                             }
                         }
                     }
@@ -302,7 +302,7 @@ namespace NorreRen
                                     {
                                         //create a folder
                                         strFolderName2 = strFolderName2 + @"\" + strcommon;
-                                        DirectoryInfo dir = System.IO.Directory.CreateDirectory(strFolderName2);
+                                        System.IO.Directory.CreateDirectory(strFolderName2);
                                     }
                                     else strFolderName2 = strFolderName2 + @"\" + strcommon;
                                     strCommonFolder = strCommonFolder.Remove(0, i + 1);
@@ -316,7 +316,7 @@ namespace NorreRen
                                     if (!Directory.Exists(strFolderName2 + @"\" + strFolder))
                                     {
                                         strFolderName2 = strFolderName2 + @"\" + strFolder;
-                                        DirectoryInfo dir = System.IO.Directory.CreateDirectory(strFolderName2);
+                                        System.IO.Directory.CreateDirectory(strFolderName2);
                                         break;
                                     }
                                     else strFolderName2 = strFolderName2 + @"\" + strFolder;
@@ -905,7 +905,7 @@ namespace NorreRen
                                                 string strAttachmentFolder = folderPath + @"\Attachments";
                                                 if (!Directory.Exists(strAttachmentFolder))
                                                 {
-                                                    DirectoryInfo dir = Directory.CreateDirectory(strAttachmentFolder);
+                                                    Directory.CreateDirectory(strAttachmentFolder);
                                                 }
                                                 string strAttachmentPath = strAttachmentFolder + @"\" + strFileName;
                                                 if (File.Exists(strAttachmentPath))
@@ -1113,7 +1113,7 @@ namespace NorreRen
                                             else
                                                 strNewFilePath = folderPath + @"\" + nExtract.ToString() + ".rtf";
 
-                                            int j = uo.ConvertFile(strHtmlName, strNewFilePath, eDirection.HTML_to_RTF);
+                                            uo.ConvertFile(strHtmlName, strNewFilePath, eDirection.HTML_to_RTF);
                                             if (File.Exists(strHtmlName))
                                                 File.Delete(strHtmlName);
                                             continue;
@@ -1200,7 +1200,7 @@ namespace NorreRen
                                             if (folderInfo.ContainerClass.IndexOf(compoGlobalVar.c_ContactClass, 0) == 0)
                                             {
                                                 MapiContact contactmsg = (MapiContact)msgmessage.ToMapiMessageItem();
-                                                string strContactID = Client.CreateContact(contactmsg);
+                                                Client.CreateContact(contactmsg);
                                             }
                                             else if (folderInfo.ContainerClass == compoGlobalVar.c_AppointmentClass)
                                             {
@@ -1215,7 +1215,7 @@ namespace NorreRen
                                             }
                                             else
                                             {
-                                                string strMessageID = Client.AppendMessage(subfolder_Exchange.Uri, mailmsg);
+                                                Client.AppendMessage(subfolder_Exchange.Uri, mailmsg);
                                             }
                                         }
                                         catch

@@ -27,7 +27,7 @@ namespace NorreRen
 
 						string outputdir=txtPST.Text+ @"\"+strFileName;
 
-						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+						Directory.CreateDirectory(outputdir);
 
 						
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -56,13 +56,12 @@ namespace NorreRen
 					string outputupperdir=txtPST.Text;
 					SetControlsProperty();
 
-					System.Windows.Forms.DialogResult dlgResult;
-					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
 					if(blDemo)
 					{
 						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+						TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 					}
 					if(Directory.Exists(outputupperdir))
 						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -79,7 +78,7 @@ namespace NorreRen
 			}
 			catch(Exception e)
 			{
-				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				MessageBox.Show(e.Message);
 				SetControlsProperty();
 			}
 		}
@@ -102,7 +101,7 @@ namespace NorreRen
 
 						string outputdir=txtPST.Text+ @"\"+strFileName;
 
-						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+						Directory.CreateDirectory(outputdir);
 
 						
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -128,13 +127,12 @@ namespace NorreRen
                     string outputupperdir = txtPST.Text;
 					SetControlsProperty();
 
-					System.Windows.Forms.DialogResult dlgResult;
-					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
 					if(blDemo)
 					{
 						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+						TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 					}
 					if(Directory.Exists(outputupperdir))
 						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -151,7 +149,7 @@ namespace NorreRen
 			}
 			catch(Exception e)
 			{
-				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				MessageBox.Show(e.Message);
 				SetControlsProperty();
 			}
 		}
@@ -175,7 +173,7 @@ namespace NorreRen
 
 						string outputdir=txtPST.Text+ @"\"+strFileName;
 
-						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+						Directory.CreateDirectory(outputdir);
 
 						
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -201,13 +199,12 @@ namespace NorreRen
                     string outputupperdir = txtPST.Text;
 					SetControlsProperty();
 
-					System.Windows.Forms.DialogResult dlgResult;
-					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
 					if(blDemo)
 					{
 						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+						TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 					}
 					if(Directory.Exists(outputupperdir))
 						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -224,7 +221,7 @@ namespace NorreRen
 			}
 			catch(Exception e)
 			{
-				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				MessageBox.Show(e.Message);
 				SetControlsProperty();
 			}
 		}
@@ -247,7 +244,7 @@ namespace NorreRen
 
 						string outputdir=txtPST.Text+ @"\"+strFileName;
 
-						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+						Directory.CreateDirectory(outputdir);
 
 						
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -273,13 +270,12 @@ namespace NorreRen
                     string outputupperdir = txtPST.Text;
 					SetControlsProperty();
 
-					System.Windows.Forms.DialogResult dlgResult;
-					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
 					if(blDemo)
 					{
 						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+						TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 					}
 					if(Directory.Exists(outputupperdir))
 						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -296,7 +292,7 @@ namespace NorreRen
 			}
 			catch(Exception e)
 			{
-				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				MessageBox.Show(e.Message);
 				SetControlsProperty();
 			}
 		}
@@ -320,7 +316,7 @@ namespace NorreRen
 					if(res==4)
 					{
 						string strInfo1 = "You need MS Word installed on your system to convert spreadsheets.";
-						System.Windows.Forms.DialogResult dlgResult = TopMostMessageBox.Show(strInfo1, strMessageBoxCaption);
+						TopMostMessageBox.Show(strInfo1, strMessageBoxCaption);
 						SetControlsProperty();
                         return;
 					}
@@ -345,7 +341,7 @@ namespace NorreRen
 
 						string outputdir=txtPST.Text+ @"\"+strFileName;
 
-						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+						Directory.CreateDirectory(outputdir);
 
 						
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -381,7 +377,7 @@ namespace NorreRen
 					if(blDemo)
 					{
 						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+						TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 					}
 					if(Directory.Exists(outputupperdir))
 						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -403,7 +399,7 @@ namespace NorreRen
 					uo.CloseWord();
 				}
 				catch{}
-				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				MessageBox.Show(e.Message);
 				SetControlsProperty();
 			}
 		}
@@ -427,7 +423,7 @@ namespace NorreRen
 					if(res==4)
 					{
 						string strInfo1 = "You need MS Word installed on your system to convert spreadsheets.";
-						System.Windows.Forms.DialogResult dlgResult = TopMostMessageBox.Show(strInfo1, strMessageBoxCaption);
+						TopMostMessageBox.Show(strInfo1, strMessageBoxCaption);
 						SetControlsProperty();
                         return;
 					}
@@ -452,7 +448,7 @@ namespace NorreRen
 
 						string outputdir=txtPST.Text+ @"\"+strFileName;
 
-						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+						Directory.CreateDirectory(outputdir);
 
 						
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -488,7 +484,7 @@ namespace NorreRen
 					if(blDemo)
 					{
 						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+						TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 					}
 					if(Directory.Exists(outputupperdir))
 						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -510,7 +506,7 @@ namespace NorreRen
 					uo.CloseWord();
 				}
 				catch{}
-				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				MessageBox.Show(e.Message);
 				SetControlsProperty();
 			}
 		}
@@ -533,7 +529,7 @@ namespace NorreRen
 
 				string outputdir=txtPST.Text+ @"\"+strFileName;
 
-				DirectoryInfo di = Directory.CreateDirectory(outputdir);
+				Directory.CreateDirectory(outputdir);
 
 						
 				Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -564,7 +560,7 @@ namespace NorreRen
 			if(blDemo)
 			{
 				strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-				System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+				TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 			}
 			if(Directory.Exists(outputupperdir))
 				System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -607,7 +603,7 @@ namespace NorreRen
 
 						string outputdir=txtPST.Text+ @"\"+strFileName;
 
-						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+						Directory.CreateDirectory(outputdir);
 
 						
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -633,13 +629,12 @@ namespace NorreRen
                     string outputupperdir = txtPST.Text;
 					SetControlsProperty();
 
-					System.Windows.Forms.DialogResult dlgResult;
-					dlgResult = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+					TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 
 					if(blDemo)
 					{
 						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+						TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 					}
 					if(Directory.Exists(outputupperdir))
 						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -656,7 +651,7 @@ namespace NorreRen
 			}
 			catch(Exception e)
 			{
-				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				MessageBox.Show(e.Message);
 				SetControlsProperty();
 			}
 		}
@@ -679,7 +674,7 @@ namespace NorreRen
 
 						string outputdir=txtPST.Text+ @"\"+strFileName;
 
-						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+						Directory.CreateDirectory(outputdir);
 
 						
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -753,7 +748,7 @@ namespace NorreRen
 					if(blDemo)
 					{
 						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+						TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 					}
 					if(Directory.Exists(outputupperdir))
 						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -770,7 +765,7 @@ namespace NorreRen
 			}
 			catch(Exception e)
 			{
-				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				MessageBox.Show(e.Message);
 				SetControlsProperty();
 			}
 		}
@@ -794,7 +789,7 @@ namespace NorreRen
 
 						string outputdir=txtPST.Text+ @"\"+strFileName;
 
-						DirectoryInfo di = Directory.CreateDirectory(outputdir);
+						Directory.CreateDirectory(outputdir);
 
 						
 						Aspose.Email.Storage.Pst.PersonalStorage pst=null;
@@ -825,7 +820,7 @@ namespace NorreRen
 					if(blDemo)
 					{
 						strMessage="You can remove demo. To do that, manually delete this program and try reinstalling. This software can be used if you select some valid OST files.";
-						System.Windows.Forms.DialogResult dr = TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
+						TopMostMessageBox.Show( strMessage, strMessageBoxCaption);
 					}
 					if(Directory.Exists(outputupperdir))
 						System.Diagnostics.Process.Start("explorer.exe",outputupperdir);
@@ -842,7 +837,7 @@ namespace NorreRen
 			}
 			catch(Exception e)
 			{
-				System.Windows.Forms.DialogResult dlgResult = MessageBox.Show(e.Message);
+				MessageBox.Show(e.Message);
 				SetControlsProperty();
 			}
 

@@ -432,12 +432,12 @@ namespace NorreRen
                     message = "Buy Full version of the tool to use all the features of the converter";
                     
 
-                    DialogResult dr = TopMostMessageBox.Show(message, this.strMessageBoxCaption);
+                    TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 }
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
                 SetControlsProperty();
             }           
 
@@ -596,7 +596,7 @@ namespace NorreRen
 
 
                 SetControlsProperty();
-                DialogResult result = TopMostMessageBox.Show(message, this.strMessageBoxCaption);
+                TopMostMessageBox.Show(message, this.strMessageBoxCaption);
 
                 if (blDemo)
                 {
@@ -618,7 +618,7 @@ namespace NorreRen
             }
             catch (Exception ex)
             {
-                DialogResult dr = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
                 SetControlsProperty();
             }
         }
