@@ -45,15 +45,14 @@ namespace NorreRen
                 if (strCurrentFolder.Length > 0)
                     strCurrentFolder += @"\";
                 strCurrentFolder += strFolderName;
-                string strcurrentparh = strCurrentFolder;
-                if (strcurrentparh.Length > 40)
+                string strDisplayPath = strCurrentFolder;
+                if (strDisplayPath.Length > 40)
                 {
-                    strcurrentparh = strcurrentparh.Remove(0, strcurrentparh.Length - 40);
-                    strcurrentparh = "..." + strcurrentparh;
+                    strDisplayPath = strDisplayPath.Remove(0, strDisplayPath.Length - 40);
+                    strDisplayPath = "..." + strDisplayPath;
                 }
-                strMainProgress = strcurrentparh;
-                string strTreePath1 = strTreePath + @"\" + strFolderName + @"(" + folderInfo.ContentCount + @")";
-                strTreePath = strTreePath1;
+                strMainProgress = strDisplayPath;
+                strTreePath = strTreePath + @"\" + strFolderName + @"(" + folderInfo.ContentCount + @")";
                 bool blIsComeInSelectedTree = false;
                 //ITERATE THROUGH SELECTED LIST
                 for (int i = 0; i < ListSelectedPath.Count; i++)
@@ -178,14 +177,12 @@ namespace NorreRen
                             {
                                 if (folderInfo.ContainerClass == compoGlobalVar.c_AppointmentClass)
                                 {
-                                    string struFolder = strCurrentFolder2.Replace(@"\", @"\");
-                                    string strNewPath = GlobalMBoxSelectedFileName1 + @"\" + struFolder;
+                                    string strNewPath = GlobalMBoxSelectedFileName1 + @"\" + strCurrentFolder2;
                                     subfolder_Exchange = Client.CreateFolder(GlobalSelecteMailBox.RootUri, strNewPath, null, compoGlobalVar.c_AppointmentClass);
                                 }
                                 else
                                 {
-                                    string struFolder = strCurrentFolder2.Replace(@"\", @"\");
-                                    string strNewPath = GlobalMBoxSelectedFileName1 + @"\" + struFolder;
+                                    string strNewPath = GlobalMBoxSelectedFileName1 + @"\" + strCurrentFolder2;
                                     subfolder_Exchange = Client.CreateFolder(GlobalSelecteMailBox.RootUri, strNewPath);
                                 }
                             }
@@ -198,8 +195,7 @@ namespace NorreRen
                 }
                 else
                 {
-                    string strFolderOnly = strFolderName;
-                    folderPath = folderPath + @"\" + strFolderOnly;
+                    folderPath = folderPath + @"\" + strFolderName;
                     if (blIsComeInSelectedTree == true)
                     {
                         try
@@ -374,7 +370,6 @@ namespace NorreRen
                                         strNewFilePath = folderPath + @"\" + strActualFileName + ".msg";
                                         if (File.Exists(strNewFilePath))
                                         {
-                                            strNewFilePath = "";
                                             strNewFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".msg";
                                         }
                                         try
@@ -402,7 +397,6 @@ namespace NorreRen
                                             strNewMailFilePath = folderPath + @"\" + strActualFileName + ".mhtml";
                                             if (File.Exists(strNewMailFilePath))
                                             {
-                                                strNewMailFilePath = "";
                                                 strNewMailFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".mhtml";
                                             }
                                             try
@@ -434,7 +428,6 @@ namespace NorreRen
                                                 strNewFilePath = folderPath + @"\" + strActualFileName + ".html";
                                                 if (File.Exists(strNewFilePath))
                                                 {
-                                                    strNewFilePath = "";
                                                     strNewFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".html";
                                                 }
                                                 try
@@ -449,12 +442,11 @@ namespace NorreRen
                                                     File.Delete(strNewFilePath);
                                                 else
                                                     strNewFilePath = folderPath + @"\" + nExtract.ToString() + ".html";
-                                                string converted_msg = strNewFilePath;
-                                                oMessage1.Save(converted_msg, SaveOptions.DefaultHtml);
+                                                oMessage1.Save(strNewFilePath, SaveOptions.DefaultHtml);
                                                 if (File.Exists(strDefaultFilePath))
                                                     File.Delete(strDefaultFilePath);
 
-                                                byte[] arrbyte = File.ReadAllBytes(converted_msg);
+                                                byte[] arrbyte = File.ReadAllBytes(strNewFilePath);
                                                 MapiMessage msgToWrite = MapiMessage.FromMailMessage(oMessage1);
 
                                                 string strAttachment = string.Empty;
@@ -475,13 +467,7 @@ namespace NorreRen
                                                     }
                                                 }
 
-                                                string strData = string.Empty, strInfo = string.Empty;
-                                                try
-                                                {
-                                                    strInfo = "utf-8";
-                                                }
-                                                catch { }
-                                                strData = "<HTML><HEAD>" + "<META http-equiv=Content-Type content=\"text/html; charset=" + strInfo + "\"></HEAD><BODY>";
+                                                string strData = "<HTML><HEAD><META http-equiv=Content-Type content=\"text/html; charset=utf-8\"></HEAD><BODY>";
                                                 //MESSAGE INFORMATION
                                                 try
                                                 {
@@ -515,16 +501,16 @@ namespace NorreRen
                                                 catch { }
                                                 try
                                                 {
-                                                    if (oMessage1.Subject.ToString().Length > 0)
-                                                        strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
+                                                    if (oMessage1.Subject.Length > 0)
+                                                        strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject) + "<BR>";
                                                 }
                                                 catch { }
                                                 if (strAttachment.Length > 0)
-                                                    strData = strData + "Attachment: " + strAttachment.ToString() + "<BR>";
+                                                    strData = strData + "Attachment: " + strAttachment + "<BR>";
                                                 strData += Environment.NewLine;
                                                 strData += System.Text.Encoding.UTF8.GetString(arrbyte);
                                                 strData += "</BODY></HTML>";
-                                                File.WriteAllBytes(converted_msg, System.Text.Encoding.UTF8.GetBytes(strData));
+                                                File.WriteAllBytes(strNewFilePath, System.Text.Encoding.UTF8.GetBytes(strData));
                                                 continue;
                                             }
                                             catch
@@ -542,7 +528,6 @@ namespace NorreRen
                                         strNewFilePath = folderPath + @"\" + strActualFileName + ".eml";
                                         if (File.Exists(strNewFilePath))
                                         {
-                                            strNewFilePath = "";
                                             strNewFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".eml";
                                         }
                                         try
@@ -568,18 +553,18 @@ namespace NorreRen
                                     }
                                     else if (iSavingType == 5)
                                     {
-                                        string strPDFName = folderPath + @"\" + nExtract.ToString() + ".msg";
-                                        mailmsg.Save(strPDFName, SaveOptions.DefaultMsgUnicode);
+                                        string strMsgName = folderPath + @"\" + nExtract.ToString() + ".msg";
+                                        mailmsg.Save(strMsgName, SaveOptions.DefaultMsgUnicode);
                                         //HTML HEADER
                                         try
                                         {
-                                            MailMessage oMessage1 = MailMessage.Load(strPDFName);
-                                            string strpdfname1 = folderPath + @"\" + nExtract.ToString() + ".html";
-                                            oMessage1.Save(strpdfname1, SaveOptions.DefaultHtml);
-                                            if (File.Exists(strPDFName))
-                                                File.Delete(strPDFName);
+                                            MailMessage oMessage1 = MailMessage.Load(strMsgName);
+                                            string strHtmlName = folderPath + @"\" + nExtract.ToString() + ".html";
+                                            oMessage1.Save(strHtmlName, SaveOptions.DefaultHtml);
+                                            if (File.Exists(strMsgName))
+                                                File.Delete(strMsgName);
 
-                                            byte[] arrbyte = File.ReadAllBytes(strpdfname1);
+                                            byte[] arrbyte = File.ReadAllBytes(strHtmlName);
 
                                             MapiMessage message = MapiMessage.FromMailMessage(oMessage1);
 
@@ -601,13 +586,7 @@ namespace NorreRen
                                                 }
                                             }
 
-                                            string strData = string.Empty, strInfo = string.Empty;
-                                            try
-                                            {
-                                                strInfo = "utf-8";
-                                            }
-                                            catch { }
-                                            strData = "<HTML><HEAD>" + "<META http-equiv=Content-Type content=\"text/html; charset=" + strInfo + "\"></HEAD><BODY>";
+                                            string strData = "<HTML><HEAD><META http-equiv=Content-Type content=\"text/html; charset=utf-8\"></HEAD><BODY>";
                                             try
                                             {
                                                 if (oMessage1.Date.ToString().Length > 0)
@@ -640,16 +619,16 @@ namespace NorreRen
                                             catch { }
                                             try
                                             {
-                                                if (oMessage1.Subject.ToString().Length > 0)
-                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
+                                                if (oMessage1.Subject.Length > 0)
+                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject) + "<BR>";
                                             }
                                             catch { }
                                             if (strAttachment.Length > 0)
-                                                strData = strData + "Attachment: " + strAttachment.ToString() + "<BR>";
+                                                strData = strData + "Attachment: " + strAttachment + "<BR>";
                                             strData += Environment.NewLine;
                                             strData += System.Text.Encoding.UTF8.GetString(arrbyte);
                                             strData += "</BODY></HTML>";
-                                            File.WriteAllBytes(strpdfname1, System.Text.Encoding.UTF8.GetBytes(strData));
+                                            File.WriteAllBytes(strHtmlName, System.Text.Encoding.UTF8.GetBytes(strData));
 
                                             string strActualFileName = string.Empty, strNewFilePath = string.Empty;
 
@@ -657,7 +636,6 @@ namespace NorreRen
                                             strNewFilePath = folderPath + @"\" + strActualFileName + ".pdf";
                                             if (File.Exists(strNewFilePath))
                                             {
-                                                strNewFilePath = "";
                                                 strNewFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".pdf";
                                             }
                                             try
@@ -673,36 +651,34 @@ namespace NorreRen
                                             else
                                                 strNewFilePath = folderPath + '\\' + nExtract.ToString() + ".pdf";
 
-                                            String pdfname1 = strNewFilePath;
+                                            String strPdfName = strNewFilePath;
                                             if (message.Attachments.Count > 0)
-                                                pdfname1 = folderPath + @"\" + "converted_" + ".pdf";
+                                                strPdfName = folderPath + @"\" + "converted_" + ".pdf";
                                             var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                             try
                                             {
-                                                htmlToPdf.GeneratePdfFromFile(strpdfname1, null, pdfname1);
+                                                htmlToPdf.GeneratePdfFromFile(strHtmlName, null, strPdfName);
                                             }
                                             catch
                                             { }
-                                            if (File.Exists(pdfname1) == false)
+                                            if (File.Exists(strPdfName) == false)
                                             {
-                                                string strsourcepdf = System.IO.Path.GetTempPath();
-                                                string strDestPdf = System.IO.Path.GetTempPath();
-                                                strDestPdf = strDestPdf + "converted_" + ".pdf";
-                                                strsourcepdf = strsourcepdf + "converted_" + ".html";
-                                                if (File.Exists(strpdfname1) == true)
-                                                    File.Copy(strpdfname1, strsourcepdf, true);
-                                                htmlToPdf.GeneratePdfFromFile(strsourcepdf, null, strDestPdf);
-                                                if (File.Exists(strDestPdf) == true)
-                                                    File.Copy(strDestPdf, pdfname1, true);
-                                                File.Delete(strsourcepdf);
-                                                File.Delete(strDestPdf);
+                                                string strTempHtmlName = System.IO.Path.GetTempPath() + "converted_" + ".html";
+                                                string strTempPdfName = System.IO.Path.GetTempPath() + "converted_" + ".pdf";
+                                                if (File.Exists(strHtmlName) == true)
+                                                    File.Copy(strHtmlName, strTempHtmlName, true);
+                                                htmlToPdf.GeneratePdfFromFile(strTempHtmlName, null, strTempPdfName);
+                                                if (File.Exists(strTempPdfName) == true)
+                                                    File.Copy(strTempPdfName, strPdfName, true);
+                                                File.Delete(strTempHtmlName);
+                                                File.Delete(strTempPdfName);
                                             }
 
-                                            string opdfName = folderPath + @"\" + "TempPdf" + ".pdf";
-                                            PdfReader r = new PdfReader(pdfname1);
-                                            FileStream fs = new FileStream(opdfName, FileMode.Create);
-                                            PdfStamper stamper = new PdfStamper(r, fs);
-                                            PdfWriter wr2 = stamper.Writer;
+                                            string strStampedPdfName = folderPath + @"\" + "TempPdf" + ".pdf";
+                                            PdfReader reader = new PdfReader(strPdfName);
+                                            FileStream stream = new FileStream(strStampedPdfName, FileMode.Create);
+                                            PdfStamper stamper = new PdfStamper(reader, stream);
+                                            PdfWriter writer = stamper.Writer;
                                             foreach (MapiAttachment attachment in message.Attachments)
                                             {
                                                 string strFileName = string.Empty;
@@ -718,10 +694,10 @@ namespace NorreRen
                                                 {
                                                     if (strFileName != null)
                                                     {
-                                                        attachment.Save(@"" + folderPath + @"\" + strFileName);
-                                                        String fileName = @"" + folderPath + @"\" + strFileName;
-                                                        PdfFileSpecification fs1 = PdfFileSpecification.FileEmbedded(wr2, fileName, fileName, null);
-                                                        wr2.AddFileAttachment(fileName, fs1);
+                                                        attachment.Save(folderPath + @"\" + strFileName);
+                                                        String fileName = folderPath + @"\" + strFileName;
+                                                        PdfFileSpecification fileSpec = PdfFileSpecification.FileEmbedded(writer, fileName, fileName, null);
+                                                        writer.AddFileAttachment(fileName, fileSpec);
                                                         if (File.Exists(fileName))
                                                             File.Delete(fileName);
                                                     }
@@ -729,23 +705,23 @@ namespace NorreRen
                                                 catch { }
                                             }
                                             stamper.Close();
-                                            r.Close();
-                                            fs.Close();
-                                            if (File.Exists(opdfName))
+                                            reader.Close();
+                                            stream.Close();
+                                            if (File.Exists(strStampedPdfName))
                                                 if (message.Attachments.Count > 0)
                                                 {
-                                                    if (File.Exists(pdfname1))
-                                                        File.Delete(pdfname1);
-                                                    File.Copy(opdfName, strNewFilePath);
-                                                    File.Delete(opdfName);
+                                                    if (File.Exists(strPdfName))
+                                                        File.Delete(strPdfName);
+                                                    File.Copy(strStampedPdfName, strNewFilePath);
+                                                    File.Delete(strStampedPdfName);
                                                 }
                                                 else
                                                 {
-                                                    if (File.Exists(opdfName))
-                                                        File.Delete(opdfName);
+                                                    if (File.Exists(strStampedPdfName))
+                                                        File.Delete(strStampedPdfName);
                                                 }
-                                            if (File.Exists(strpdfname1))
-                                                File.Delete(strpdfname1);
+                                            if (File.Exists(strHtmlName))
+                                                File.Delete(strHtmlName);
                                             continue;
                                         }
                                         catch { }
@@ -796,9 +772,7 @@ namespace NorreRen
                                                 }
                                             }
 
-                                            string strData = string.Empty, strInfo = string.Empty;
-                                            strInfo = "utf-8";
-                                            strData = "<HTML><HEAD>" + "<META http-equiv=Content-Type content=\"text/html; charset=" + strInfo + "\"></HEAD><BODY>";
+                                            string strData = "<HTML><HEAD><META http-equiv=Content-Type content=\"text/html; charset=utf-8\"></HEAD><BODY>";
                                             try
                                             {
                                                 if (oMessage1.Date.ToString().Length > 0)
@@ -831,12 +805,12 @@ namespace NorreRen
                                             catch { }
                                             try
                                             {
-                                                if (oMessage1.Subject.ToString().Length > 0)
-                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
+                                                if (oMessage1.Subject.Length > 0)
+                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject) + "<BR>";
                                             }
                                             catch { }
                                             if (strAttachment.Length > 0)
-                                                strData = strData + "Attachment: " + strAttachment.ToString() + "<BR>";
+                                                strData = strData + "Attachment: " + strAttachment + "<BR>";
                                             strData += Environment.NewLine;
                                             strData += System.Text.Encoding.UTF8.GetString(arrbyte);
                                             strData += "</BODY></HTML>";
@@ -849,7 +823,6 @@ namespace NorreRen
                                             strNewFilePath = folderPath + @"\" + strActualFileName + ".xps";
                                             if (File.Exists(strNewFilePath))
                                             {
-                                                strNewFilePath = "";
                                                 strNewFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".xps";
                                             }
                                             try
@@ -922,9 +895,7 @@ namespace NorreRen
                                                 }
                                             }
 
-                                            string strData = string.Empty, strInfo = string.Empty;
-                                            strInfo = "utf-8";
-                                            strData = "<HTML><HEAD>" + "<META http-equiv=Content-Type content=\"text/html; charset=" + strInfo + "\"></HEAD><BODY>";
+                                            string strData = "<HTML><HEAD><META http-equiv=Content-Type content=\"text/html; charset=utf-8\"></HEAD><BODY>";
                                             try
                                             {
                                                 if (oMessage1.Date.ToString().Length > 0)
@@ -957,12 +928,12 @@ namespace NorreRen
                                             catch { }
                                             try
                                             {
-                                                if (oMessage1.Subject.ToString().Length > 0)
-                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
+                                                if (oMessage1.Subject.Length > 0)
+                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject) + "<BR>";
                                             }
                                             catch { }
                                             if (strAttachment.Length > 0)
-                                                strData = strData + "Attachment: " + strAttachment.ToString() + "<BR>";
+                                                strData = strData + "Attachment: " + strAttachment + "<BR>";
                                             strData += Environment.NewLine;
                                             strData += System.Text.Encoding.UTF8.GetString(arrbyte);
                                             strData += "</BODY></HTML>";
@@ -975,7 +946,6 @@ namespace NorreRen
                                             strNewFilePath = folderPath + @"\" + strActualFileName + ".doc";
                                             if (File.Exists(strNewFilePath))
                                             {
-                                                strNewFilePath = "";
                                                 strNewFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".doc";
                                             }
                                             try
@@ -1044,9 +1014,7 @@ namespace NorreRen
                                                 }
                                             }
 
-                                            string strData = string.Empty, strInfo = string.Empty;
-                                            strInfo = "utf-8";
-                                            strData = "<HTML><HEAD>" + "<META http-equiv=Content-Type content=\"text/html; charset=" + strInfo + "\"></HEAD><BODY>";
+                                            string strData = "<HTML><HEAD><META http-equiv=Content-Type content=\"text/html; charset=utf-8\"></HEAD><BODY>";
                                             try
                                             {
                                                 if (oMessage1.Date.ToString().Length > 0)
@@ -1079,12 +1047,12 @@ namespace NorreRen
                                             catch { }
                                             try
                                             {
-                                                if (oMessage1.Subject.ToString().Length > 0)
-                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject.ToString()) + "<BR>";
+                                                if (oMessage1.Subject.Length > 0)
+                                                    strData = strData + "Subject: " + System.Net.WebUtility.HtmlEncode(oMessage1.Subject) + "<BR>";
                                             }
                                             catch { }
                                             if (strAttachment.Length > 0)
-                                                strData = strData + "Attachment: " + strAttachment.ToString() + "<BR>";
+                                                strData = strData + "Attachment: " + strAttachment + "<BR>";
                                             strData += Environment.NewLine;
                                             strData += System.Text.Encoding.UTF8.GetString(arrbyte);
                                             strData += "</BODY></HTML>";
@@ -1097,7 +1065,6 @@ namespace NorreRen
                                             strNewFilePath = folderPath + @"\" + strActualFileName + ".rtf";
                                             if (File.Exists(strNewFilePath))
                                             {
-                                                strNewFilePath = "";
                                                 strNewFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".rtf";
                                             }
                                             try
@@ -1154,7 +1121,6 @@ namespace NorreRen
                                         strNewFilePath = folderPath + @"\" + strActualFileName + ".eml";
                                         if (File.Exists(strNewFilePath))
                                         {
-                                            strNewFilePath = "";
                                             strNewFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".eml";
                                         }
                                         try
@@ -1238,16 +1204,14 @@ namespace NorreRen
                         strLastFolderName = string.Empty;
                         foreach (FolderInfo fi in folderInfo.GetSubFolders())
                         {
-                            FolderInfo finfo_sub = fi;
-                            ReadFolderStructure(iSavingType, finfo_sub, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder);
+                            ReadFolderStructure(iSavingType, fi, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder);
                         }
                     }
                     else
                     {
                         foreach (FolderInfo fi in folderInfo.GetSubFolders())
                         {
-                            FolderInfo finfo_sub = fi;
-                            ReadFolderStructure(iSavingType, finfo_sub, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder);
+                            ReadFolderStructure(iSavingType, fi, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder);
                         }
                     }
                 }

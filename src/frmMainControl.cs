@@ -259,9 +259,9 @@ namespace NorreRen
             try
             {
                 // A null Subject throws here and is caught, which leaves the subject part empty.
-                if (message.Subject.ToString().Length > 0)
+                if (message.Subject.Length > 0)
                 {
-                    strSubject = message.Subject.ToString();
+                    strSubject = message.Subject;
                     // Characters that Windows does not allow in file names, plus tab and newline,
                     // become underscores.
                     strSubject = strSubject.Replace(':', '_');
