@@ -18,7 +18,7 @@ namespace NorreRen
         private delegate void LogStatusCallBack(int n);
         private delegate void SetControlsPropertyCallBack();
 
-        private Thread thStar;
+        private Thread thConversion;
         private string strBrowseMode;
         private string strAttachLogDirectory;
         private string strLastFolderName;

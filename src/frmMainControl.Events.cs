@@ -348,16 +348,16 @@ namespace NorreRen
         /// "a&lt;sep&gt;b&lt;sep&gt;c.log" the result is "c.log". Without a separator the input
         /// comes back unchanged. A trailing separator gives an empty string.
         /// </summary>
-        private string GetWindowsTemporaryPath(string strLogFileName)
+        private string GetFileNameFromPath(string strLogFileName)
         {
             int lnLastIndexOfBackSlash = strLogFileName.LastIndexOf(SaveState.GetString(5424));
 
             if (lnLastIndexOfBackSlash != -1)
             {
-                string strLogFileWithBlkMig = strLogFileName.Substring
+                string strFileName = strLogFileName.Substring
                     (lnLastIndexOfBackSlash + 1, strLogFileName.Length - lnLastIndexOfBackSlash - 1);
 
-                return strLogFileWithBlkMig;
+                return strFileName;
             }
             else
             {
@@ -369,9 +369,9 @@ namespace NorreRen
         /// <summary>
         /// Returns the text before the last separator. For "a&lt;sep&gt;b&lt;sep&gt;c.log" the
         /// result is "a&lt;sep&gt;b". Without a separator it returns the whole input, the same
-        /// value GetWindowsTemporaryPath returns then. A null input throws.
+        /// value GetFileNameFromPath returns then. A null input throws.
         /// </summary>
-        private string GetMailDirectory(string strLogFileName)
+        private string GetDirectoryFromPath(string strLogFileName)
         {
             int lnLastIndexOfBackSlash = strLogFileName.LastIndexOf(SaveState.GetString(5424));
 
@@ -393,7 +393,7 @@ namespace NorreRen
         /// </summary>
         /// <param name="folderName"> The string to change.</param>
         /// <returns></returns>
-        private string RemoveSpecialCharacters(string folderName)
+        private string ToTitleCase(string folderName)
         {
             // Lowercasing first matters because ToTitleCase leaves all-capital words unchanged.
             // "INBOX" becomes "Inbox" only after ToLower. The result depends on the current
@@ -539,8 +539,8 @@ namespace NorreRen
                 {
                     // The worker is suspended while the question is open, so it makes no progress
                     // until the user answers.
-                    if (thStar != null)
-                        thStar.Suspend();
+                    if (thConversion != null)
+                        thConversion.Suspend();
 
                     string strMessageBoxText = SaveState.GetString(5934);
                     MessageBoxButtons messageBoxButtons = MessageBoxButtons.YesNo;
@@ -552,8 +552,8 @@ namespace NorreRen
                     else
                         GlobalChkStop = false;
 
-                    if (thStar != null)
-                        thStar.Resume();
+                    if (thConversion != null)
+                        thConversion.Resume();
 
                 }
                 else
@@ -584,33 +584,33 @@ namespace NorreRen
                             if (GlobalDestFormatIndex == 0)
                             {
                                 Client = EWSClient.GetEWSClient(ConfigurationManager.AppSettings["Office365Address"], txtUserName.Text, txtPassword.Text);
-                                GlobalSelecteMailBox = Client.GetMailboxInfo();
-                                thStar = new Thread(BulkConversion);
+                                GlobalSelectedMailBox = Client.GetMailboxInfo();
+                                thConversion = new Thread(BulkConversion);
                             }
                             // Types 3 and 4 share one worker, and so do types 7 and 8.
                             else if (GlobalDestFormatIndex == 3 || GlobalDestFormatIndex == 4)
-                                thStar = new Thread(OstToEml);
+                                thConversion = new Thread(OstToEml);
                             else if (GlobalDestFormatIndex == 2)
-                                thStar = new Thread(OstToMsg);
+                                thConversion = new Thread(OstToMsg);
                             else if (GlobalDestFormatIndex == 5)
-                                thStar = new Thread(OstToPdf);
+                                thConversion = new Thread(OstToPdf);
                             else if (GlobalDestFormatIndex == 6)
-                                thStar = new Thread(OstToMbox);
+                                thConversion = new Thread(OstToMbox);
                             else if (GlobalDestFormatIndex == 7 || GlobalDestFormatIndex == 8)
-                                thStar = new Thread(OstToHtml);
+                                thConversion = new Thread(OstToHtml);
                             else if (GlobalDestFormatIndex == 9)
-                                thStar = new Thread(OstToXps);
+                                thConversion = new Thread(OstToXps);
                             else if (GlobalDestFormatIndex == 10)
-                                thStar = new Thread(OstToDoc);
+                                thConversion = new Thread(OstToDoc);
                             else if (GlobalDestFormatIndex == 11)
-                                thStar = new Thread(OstToRtf);
+                                thConversion = new Thread(OstToRtf);
                             else if (GlobalDestFormatIndex == 12)
-                                thStar = new Thread(OstToVCard);
+                                thConversion = new Thread(OstToVCard);
                             else if (GlobalDestFormatIndex == 13)
-                                thStar = new Thread(OstToTgz);
+                                thConversion = new Thread(OstToTgz);
 
                             // Set the sub thread.
-                            if (thStar != null)
+                            if (thConversion != null)
                             {
                                 // Disabling these controls before Start keeps a second run from
                                 // starting. SetControlsProperty enables them again.
@@ -621,12 +621,12 @@ namespace NorreRen
                                 cmdConvert.Enabled = false;
                             }
                             // Start sub thread.
-                            thStar.Start();
+                            thConversion.Start();
                         }
                         else if (strBrowseMode == SaveState.GetString(14534))
                         {
-                            thStar = new Thread(BulkConversionPST);
-                            if (thStar != null)
+                            thConversion = new Thread(BulkConversionPST);
+                            if (thConversion != null)
                             {
                                 this.lbllicense.Text = SaveState.GetString(2632);
                                 this.txtPST.Enabled = false;
@@ -637,7 +637,7 @@ namespace NorreRen
 
                             }
                             // Start sub thread.
-                            thStar.Start();
+                            thConversion.Start();
                         }
                     }
                     else
@@ -682,8 +682,8 @@ namespace NorreRen
             // active.
             if (this.lbllicense.Text == SaveState.GetString(2632))
             {
-                if (thStar != null)
-                    thStar.Suspend();
+                if (thConversion != null)
+                    thConversion.Suspend();
 
                 string strMessageBoxText = SaveState.GetString(5934);
 
@@ -695,8 +695,8 @@ namespace NorreRen
                 else
                     GlobalChkStop = false;
 
-                if (thStar != null)
-                    thStar.Resume();
+                if (thConversion != null)
+                    thConversion.Resume();
 
             }
         }

@@ -177,13 +177,13 @@ namespace NorreRen
                             {
                                 if (folderInfo.ContainerClass == compoGlobalVar.c_AppointmentClass)
                                 {
-                                    string strNewPath = GlobalMBoxSelectedFileName1 + @"\" + strCurrentFolder2;
-                                    subfolder_Exchange = Client.CreateFolder(GlobalSelecteMailBox.RootUri, strNewPath, null, compoGlobalVar.c_AppointmentClass);
+                                    string strNewPath = GlobalOffice365FolderPath + @"\" + strCurrentFolder2;
+                                    subfolder_Exchange = Client.CreateFolder(GlobalSelectedMailBox.RootUri, strNewPath, null, compoGlobalVar.c_AppointmentClass);
                                 }
                                 else
                                 {
-                                    string strNewPath = GlobalMBoxSelectedFileName1 + @"\" + strCurrentFolder2;
-                                    subfolder_Exchange = Client.CreateFolder(GlobalSelecteMailBox.RootUri, strNewPath);
+                                    string strNewPath = GlobalOffice365FolderPath + @"\" + strCurrentFolder2;
+                                    subfolder_Exchange = Client.CreateFolder(GlobalSelectedMailBox.RootUri, strNewPath);
                                 }
                             }
                         }

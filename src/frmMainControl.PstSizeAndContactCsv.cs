@@ -55,7 +55,7 @@ namespace NorreRen
                     GlobalPST.Dispose();
                     blRollover = true;
 
-                    string newFilePath = GlobalPSTfileName1;
+                    string newFilePath = GlobalPSTBaseFileName;
                     // Drops the last four characters, assuming a four-character extension, so
                     // "archive.pst" becomes "archive" before the counter is appended. The base
                     // comes from a different field than the path of the file just closed, so
@@ -68,7 +68,7 @@ namespace NorreRen
                     GlobalPST = PersonalStorage.Create(newFilePath, FileFormatVersion.Unicode);
 
                     // The store display name carries the same counter as the file name.
-                    string displayName = GlobalMBoxSelectedFolderName + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7121) + intPstSplitCount.ToString();
+                    string displayName = GlobalPSTDisplayName + A.cd6902a546ede1909a9c580067fafeed7.c87d510cb08e608de64c6b52d25460f88(7121) + intPstSplitCount.ToString();
                     GlobalPST.Store.ChangeDisplayName(displayName);
 
                     string newFolderName = string.Empty;

@@ -26,13 +26,13 @@ namespace NorreRen
     public partial class frmMainControl : System.Windows.Forms.Form
     {
         private string GlobalPSTfileName;
-        private string GlobalPSTfileName1;
-        private ExchangeMailboxInfo GlobalSelecteMailBox;
+        private string GlobalPSTBaseFileName;
+        private ExchangeMailboxInfo GlobalSelectedMailBox;
         private ExchangeFolderInfo GlobalSelectedFolderInfo;
         private int GlobalDestFormatIndex;
         private FolderInfo PSTReaderfolder;
         private bool GlobalChkStop;
-        private string GlobalMBoxSelectedFolderName;
+        private string GlobalPSTDisplayName;
         private string GlobalSrcPSTfileName;
         private string GlobalMBoxSelectedFolderName2;
         private string GlobalMBoxSelectedFolderName3 = string.Empty;
@@ -68,7 +68,7 @@ namespace NorreRen
         string GlobalExchUserName;
         int GlobalExchTimeOut;
         int GlobalSrcFormatIndex;
-        string GlobalMBoxSelectedFileName1;
+        string GlobalOffice365FolderPath;
 
         private ProgressBar progMailBox;
         private OpenFileDialog ctlOpenFileDlg;
@@ -382,11 +382,11 @@ namespace NorreRen
                             // The new mailbox folder is named from the text in txtPST plus the
                             // source file name without its extension.
                             string svRoot = txtPST.Text + "\\" + strtempFileName;
-                            GlobalMBoxSelectedFileName1 = svRoot;                      
+                            GlobalOffice365FolderPath = svRoot;                      
 
-                            // Client and GlobalSelecteMailBox must both be set before a run,
+                            // Client and GlobalSelectedMailBox must both be set before a run,
                             // because the mailbox folder is created under the mailbox root.
-                            GlobalSelectedFolderInfo = Client.CreateFolder(GlobalSelecteMailBox.RootUri, svRoot);                   
+                            GlobalSelectedFolderInfo = Client.CreateFolder(GlobalSelectedMailBox.RootUri, svRoot);                   
 
                         GlobalSrcPSTfileName = srcMboxFiles[v].ToString();
                         srcPST = PersonalStorage.FromFile(srcMboxFiles[v].ToString());
@@ -454,12 +454,12 @@ namespace NorreRen
                 if (!ChkbxAppend.Checked)
                 {
                     GlobalPSTfileName = txtPST.Text;
-                    GlobalPSTfileName1 = GlobalPSTfileName;
-                    GlobalMBoxSelectedFolderName = ctlPSTSaveFile.FileName;
+                    GlobalPSTBaseFileName = GlobalPSTfileName;
+                    GlobalPSTDisplayName = ctlPSTSaveFile.FileName;
 
                     // A Unicode PST avoids the 2 GB size limit of the ANSI format.
                     GlobalPST = PersonalStorage.Create(txtPST.Text.Trim(), FileFormatVersion.Unicode);
-                    GlobalPST.Store.ChangeDisplayName(GlobalMBoxSelectedFolderName);
+                    GlobalPST.Store.ChangeDisplayName(GlobalPSTDisplayName);
                 }
 
 
@@ -519,8 +519,8 @@ namespace NorreRen
                             string strDisplayName = ctlPSTSaveFile.FileName + "_" + strtempFileName;
 
                             GlobalPSTfileName = destMBox;
-                            GlobalPSTfileName1 = GlobalPSTfileName;
-                            GlobalMBoxSelectedFolderName = strDisplayName;
+                            GlobalPSTBaseFileName = GlobalPSTfileName;
+                            GlobalPSTDisplayName = strDisplayName;
 
                             GlobalPST = PersonalStorage.Create(destMBox.Trim(), FileFormatVersion.Unicode);
                             GlobalPST.Store.ChangeDisplayName(strDisplayName);

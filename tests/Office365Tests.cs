@@ -82,7 +82,7 @@ namespace NorreRen.Tests
             {
                 SignIn(s, "Backup");
                 Assert.Contains("Unable to connect", s.LastMessage);
-                Assert.Null(s.Get<System.Threading.Thread>("thStar"));
+                Assert.Null(s.Get<System.Threading.Thread>("thConversion"));
                 Assert.True(s.Ui(() => s.Get<Button>("btnPstConvert").Enabled && s.Get<Label>("lbllicense").Text == "#1887"));
             }
         }

@@ -149,7 +149,7 @@ namespace NorreRen.Tests
 
         public void Wait()
         {
-            Thread worker = Get<Thread>("thStar");
+            Thread worker = Get<Thread>("thConversion");
             Assert.True(worker.Join(240000), "the run did not end");
         }
 

@@ -65,7 +65,7 @@ namespace NorreRen.Tests
             {
                 s.Ui(() => s.Get<ComboBox>("cmbDestFormat").SelectedIndex = 3);
                 s.Click("cmdConvert");
-                Assert.Null(s.Get<System.Threading.Thread>("thStar"));
+                Assert.Null(s.Get<System.Threading.Thread>("thConversion"));
                 Assert.Equal("#14547", s.LastMessage);
             }
         }
