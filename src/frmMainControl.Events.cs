@@ -114,9 +114,7 @@ namespace NorreRen
 
                     this.lblfilename.Text = strMainProgress;
                     this.lblitem.Visible = true;
-                    String st = string.Empty;
-                    st = st + this.GlobalMBoxSelectedFileName + SaveState.GetString(13972) + n.ToString() + SaveState.GetString(13979);
-                    this.lblitem.Text = st;
+                    this.lblitem.Text = this.GlobalMBoxSelectedFileName + SaveState.GetString(13972) + n.ToString() + SaveState.GetString(13979);
                 }
             }
 
@@ -201,16 +199,12 @@ namespace NorreRen
                 else if (n == 1)
                 {
                     this.lblitem.Visible = true;
-                    String st = string.Empty;
-                    st = st + SaveState.GetString(14221) + SaveState.GetString(14268);
-                    this.lblitem.Text = st;
+                    this.lblitem.Text = SaveState.GetString(14221) + SaveState.GetString(14268);
                 }
                 else if (n > 1)
                 {
                     this.lblitem.Visible = true;
-                    String st = string.Empty;
-                    st = st + SaveState.GetString(14283) + n.ToString() + SaveState.GetString(14332);
-                    this.lblitem.Text = st;
+                    this.lblitem.Text = SaveState.GetString(14283) + n.ToString() + SaveState.GetString(14332);
                 }
             }
 
@@ -467,7 +461,7 @@ namespace NorreRen
         void BtnBrowseClick(object sender, EventArgs e)
         {
             
-            string foldername;
+            string strTimeStamp;
             // Check wether the target file or folder. 
             if (GlobalDestFormatIndex != 1)
             {
@@ -484,17 +478,16 @@ namespace NorreRen
                 // soon as it is picked, even if no conversion follows. Every browse creates
                 // another one. CreateDirectory accepts an existing folder, so a repeat within the
                 // same timestamp reuses it.
-                foldername = System.DateTime.Now.ToString(SaveState.GetString(14461));
-                string foldername1 = ctlPSTFolderBrowserDlg.SelectedPath;
-                foldername1 += SaveState.GetString(14494) + foldername;
-                System.IO.Directory.CreateDirectory(foldername1);                
+                strTimeStamp = System.DateTime.Now.ToString(SaveState.GetString(14461));
+                string strFolderPath = ctlPSTFolderBrowserDlg.SelectedPath;
+                strFolderPath += SaveState.GetString(14494) + strTimeStamp;
+                System.IO.Directory.CreateDirectory(strFolderPath);                
 
-                txtPST.Text = foldername1;
+                txtPST.Text = strFolderPath;
                 strBrowseMode = SaveState.GetString(7104);
             }
             else
             {
-                string strMBOX;
                 string strSaveFile;
 
                 // Type 1 writes to a single file. The save dialog proposes a prefix followed by a
@@ -504,8 +497,8 @@ namespace NorreRen
                     txtPST.Text = string.Empty;
 
                     // Save file dailog box for conversion purpose. 
-                    strMBOX = System.DateTime.Now.ToString(SaveState.GetString(14461));
-                    strSaveFile = SaveState.GetString(14515) + strMBOX;
+                    strTimeStamp = System.DateTime.Now.ToString(SaveState.GetString(14461));
+                    strSaveFile = SaveState.GetString(14515) + strTimeStamp;
 
                     // Set target file.
                     ctlPSTSaveFile.FileName = strSaveFile;
