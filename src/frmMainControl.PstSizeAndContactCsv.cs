@@ -177,7 +177,7 @@ namespace NorreRen
 
             try
             {
-                char chSplitComma = Char.Parse(",");
+                char chSplitComma = ',';
                 char ch = '\"';
 
                 try
