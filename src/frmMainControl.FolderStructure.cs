@@ -526,7 +526,7 @@ namespace NorreRen
                                         string strActualFileName = string.Empty, strNewFilePath = string.Empty;
                                         strActualFileName = SetName(mailmsg, nExtract);
                                         strNewFilePath = folderPath + @"\" + strActualFileName + ".eml";
-                                        if (File.Exists(strNewFilePath))
+                                        if (File.Exists(strNewFilePath + (GlobalDestFormatIndex == 4 ? "x" : "")))
                                         {
                                             strNewFilePath = folderPath + @"\" + strActualFileName + "(" + nExtract + ".eml";
                                         }

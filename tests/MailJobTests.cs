@@ -44,6 +44,9 @@ namespace NorreRen.Tests
             string dest = Session.Convert(3, dir, store);
             string[] names = Files(dest, "*.eml").Select(Path.GetFileName).ToArray();
             Assert.Equal(new[] { "Same_5_3_2024(2.eml", "Same_5_3_2024.eml" }, names);
+            dest = Session.Convert(4, Session.Temp(), store);
+            names = Files(dest, "*.emlx").Select(Path.GetFileName).ToArray();
+            Assert.Equal(new[] { "Same_5_3_2024(2.emlx", "Same_5_3_2024.emlx" }, names);
         }
 
         [Fact]
